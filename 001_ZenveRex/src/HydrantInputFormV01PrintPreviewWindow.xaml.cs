@@ -1,0 +1,6 @@
+namespace ZenveRex
+{
+    public partial class HydrantInputFormV01PrintPreviewWindow : System.Windows.Window
+    {
+    }
+}

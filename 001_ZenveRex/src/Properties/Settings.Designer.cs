@@ -1,0 +1,20 @@
+using System.Configuration;
+using System.Runtime.CompilerServices;
+
+namespace ZenveRex.Properties
+{
+    [CompilerGenerated()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "10.0.0.0")]
+    internal sealed partial class Settings : System.Configuration.ApplicationSettingsBase
+    {
+        private static Settings defaultInstance = ((Settings)(System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+
+        public static Settings Default
+        {
+            get
+            {
+                return defaultInstance;
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZenveRex
+{
+    public partial class W400PrintPreviewWindow : System.Windows.Window
+    {
+    }
+}
