@@ -15,7 +15,7 @@ namespace TELTAVIO.Devices
 		#endregion
 
 
-		public DataLoggerCmdException(string message, CommandErrorKind errorKind, OperationCodeID operationCode, DataLoggerCommand[] commands)
+		public DataLoggerCmdException(string message, CommandErrorKind errorKind, OperationCodeID operationCode, params DataLoggerCommand[] commands)
 			: base(message)
 		{
 			this.ErrorKind = errorKind;
@@ -25,7 +25,7 @@ namespace TELTAVIO.Devices
 			this.Commands = commands;
 		}
 
-		public DataLoggerCmdException(Exception innerException, string message, CommandErrorKind errorKind, OperationCodeID operationCode, DataLoggerCommand[] commands)
+		public DataLoggerCmdException(Exception innerException, string message, CommandErrorKind errorKind, OperationCodeID operationCode, params DataLoggerCommand[] commands)
 			: base(innerException, message)
 		{
 			this.ErrorKind = errorKind;
@@ -43,6 +43,12 @@ namespace TELTAVIO.Devices
 			NackReceived = 2,
 			InvalidChecksum = 3,
 			InvalidData = 4,
+			CommandError = 5,
+			CommandNotAllowed = 6,
+			InvalidResponse = 7,
+			ErrorPackage = 8,
+			ChecksumError = 9,
+			NotSupported = 10,
 		}
 
 

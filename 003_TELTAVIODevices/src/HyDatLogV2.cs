@@ -99,7 +99,7 @@ namespace TELTAVIO.Devices {
                throw new DataLoggerCmdException("Es wurde keine Antwort vom Datenlogger empfangen.\r\nEine Messung konnte nicht heruntergeladen werden.", DataLoggerCmdException.CommandErrorKind.NoAnswerReceived, lOperationCode);
             }
 
-            if (lLogCmd.PackageType == DataLoggerBase.CmdPackageType.Error) {
+            if (lLogCmd.PackageType == HyDatlogConst.PackageType.AnswerNack) {
                throw new DataLoggerCmdException("Unzulässige Anfrage an den Datenlogger.", DataLoggerCmdException.CommandErrorKind.ErrorPackage, lOperationCode, lLogCmd);
             }
             // The answer must echo the request's operation code, or a reply to some other request
@@ -270,7 +270,7 @@ namespace TELTAVIO.Devices {
                     throw new DataLoggerCmdException("Es wurde keine Antwort vom Datenlogger empfangen.\r\nEine Messung konnte nicht heruntergeladen werden.", DataLoggerCmdException.CommandErrorKind.NoAnswerReceived, HyDatlogConst.OperationCode.DownloadMemoryBlock);
                 }
 
-                if (lLogCmd.PackageType == DataLoggerBase.CmdPackageType.Error) {
+                if (lLogCmd.PackageType == HyDatlogConst.PackageType.AnswerNack) {
                     throw new DataLoggerCmdException("Unzulässige Anfrage an den Datenlogger.", DataLoggerCmdException.CommandErrorKind.ErrorPackage, HyDatlogConst.OperationCode.DownloadMemoryBlock, lLogCmd);
                 } else if (lLogCmd.OperationCode.OPC != HyDatlogConst.OperationCode.DownloadMemoryBlock.OPC) {
                     throw new DataLoggerCmdException("Es wurde eine ungültige Antwort vom Datenlogger empfangen.", DataLoggerCmdException.CommandErrorKind.Unknown, HyDatlogConst.OperationCode.DownloadMemoryBlock, lLogCmd);
@@ -317,7 +317,7 @@ namespace TELTAVIO.Devices {
                 throw new DataLoggerCmdException("Es wurde keine Antwort vom Datenlogger empfangen.\r\nEine Messung konnte nicht heruntergeladen werden.", DataLoggerCmdException.CommandErrorKind.NoAnswerReceived, HyDatlogConst.OperationCode.GetOnlineMeasurement);
             }
 
-            if (lQueryCmd.PackageType == DataLoggerBase.CmdPackageType.Error) {
+            if (lQueryCmd.PackageType == HyDatlogConst.PackageType.AnswerNack) {
                 throw new DataLoggerCmdException("Unzulässige Anfrage an den Datenlogger.", DataLoggerCmdException.CommandErrorKind.ErrorPackage, HyDatlogConst.OperationCode.GetOnlineMeasurement, lQueryCmd);
             }
 

@@ -18,7 +18,7 @@ namespace TELTAVIO.Devices
     public PreDatLogMeasurement( UInt32 number, TELTAVIODateTime stamp
       , float? preasure
       , float? temperature
-      , UInt32? pulse)
+      , UInt32? pulse = null)
       : base( number, stamp )
     {
       // Any of the three values may be null, for example when the recording's measure kind does

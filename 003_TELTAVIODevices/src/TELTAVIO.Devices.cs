@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO.Ports;
 using System.Text;
-using SK.Library;
-using SK.Library.UserInterface;
-using SK.Library.SerialPortHelper;
 using System.Diagnostics;
 
 
@@ -373,6 +370,12 @@ namespace TELTAVIO.Devices
         /// With a start value of zero, an empty payload yields a checksum of 0.
         /// </summary>
         public const UInt16 Crc_CCITT_InitValue = 0x0000;
+
+        /// <summary>Erstes Byte eines Pakets: Anfrage bzw. abgelehnte Antwort.</summary>
+        public enum Package : byte { Query = 0x16, NegAnswer = 0x15 }
+
+        /// <summary>Indoor: erstes Byte einer langen Antwort (2 Byte Länge); TELTAVIO: OPC1 des Basisgeräts.</summary>
+        public enum Address : byte { TELTAVIO = 0x04, Indoor = 0x60 }
 
         #endregion
         //

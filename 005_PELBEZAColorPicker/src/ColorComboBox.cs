@@ -4,6 +4,8 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Collections.ObjectModel;
 
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
 namespace PELBEZA.ColorPicker
 {
     /// <summary>

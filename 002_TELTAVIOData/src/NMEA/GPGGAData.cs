@@ -16,10 +16,10 @@ namespace TELTAVIO.Data.NMEA {
         private float utcTimeData;
         private float latitude;
         private char latitudeOrientation;
-        private TELTAVIO.Data.CoordinateValue latitudeValue;
+        private CoordinateValue latitudeValue;
         private float longitude;
         private char longitudeOrientation;
-        private TELTAVIO.Data.CoordinateValue longitudeValue;
+        private CoordinateValue longitudeValue;
         private byte quality;
         private byte numberOfSatellites;
         private float dilutionOfPrecision;

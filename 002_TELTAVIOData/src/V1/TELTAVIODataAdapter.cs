@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.IO;
 using System.IO.Packaging;
-using System.Windows;
 using System.Data;
 using TELTAVIO.Data.V1.Core;
 using TELTAVIO.Devices;

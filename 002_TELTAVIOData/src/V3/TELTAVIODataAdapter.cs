@@ -9,6 +9,8 @@ using TELTAVIO.Data.V3.Core;
 using System.IO;
 using System.IO.Packaging;
 using System.Diagnostics;
+using ProcessStateEventArgs = PELBEZA.ProgressInterface.ProcessStateEventArgs;
+using ProcessStateEventHandler = PELBEZA.ProgressInterface.ProcessStateEventHandler;
 
 namespace TELTAVIO.Data.V3
 {

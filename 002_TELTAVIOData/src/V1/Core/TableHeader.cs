@@ -9,7 +9,7 @@ namespace TELTAVIO.Data.V1.Core
     /// </summary>
     public class TableHeader
     {
-        public const Int32 FormatTagBegin_Length = 8;
+        public const Int32 FormatTagBegin_Length = 12;
         public const Int32 FormatTagEnd_Length = 4;
         public const Int32 Version_Length = 4;
 
@@ -66,7 +66,7 @@ namespace TELTAVIO.Data.V1.Core
 
         /// <summary>
         /// Byte size of the header on disk, which is also the file offset of the first row.
-        /// Example: 8 + 4 + 4 + 8 + 8 + 4 + 4 = 40 bytes.
+        /// Example: 12 + 4 + 4 + 8 + 8 + 4 + 4 = 44 bytes.
         /// </summary>
         public static Int32 Length
         {

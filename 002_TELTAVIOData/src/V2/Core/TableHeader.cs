@@ -90,21 +90,21 @@ namespace TELTAVIO.Data.V2.Core
         /// <summary>
         /// Länge des Format-Tags zur Beschreibung der Länge dieser Informationseinheit
         /// </summary>
-        public const int FormatTagBegin_Length = 8;
+        public const int FormatTagBegin_Length = 12;
 
         public const int FormatTagEnd_Length = 4;
 
         public const int Version_Length = 4;
 
         /// <summary>
-        /// Byte size of the header as written by Write: 8 + 4 + 4 + 8 + 8 + 4 + 4 = 40.
+        /// Byte size of the header as written by Write: 12 + 4 + 4 + 8 + 8 + 4 + 4 = 44.
         /// </summary>
         public static int Length
         {
             get
             {
                 int length = 0;
-                length += 8;                            //FormatTagBegin
+                length += FormatTagBegin_Length;        //FormatTagBegin
                 length += 4;                            //Version
                 length += 4;                            //Count
                 length += 8;                            //Size

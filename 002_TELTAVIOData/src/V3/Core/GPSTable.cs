@@ -6,7 +6,6 @@ using System.Linq;
 using TELTAVIO.Data.NMEA;
 using TELTAVIO.Data.V3.Core;
 using PELBEZA.ProgressInterface;
-using TELTAVIO.Data.Dat;
 
 namespace TELTAVIO.Data.V3.Core
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using TELTAVIO.Data.Dat;
 
 namespace TELTAVIO.Data.V3.Core
 {

@@ -18,4 +18,14 @@ namespace TELTAVIO.Data.V3.Core
         public const Byte FieldDBNull = 0x02;
         #endregion
     }
+
+    /// <summary>
+    /// Flag bits of a row as written to disk.
+    /// </summary>
+    [Flags]
+    public enum DataRowFlags : byte
+    {
+        IsDeleted = RowFlagsConst.IsDelete,
+        TotalFlow_IsEmpty = 0x02,
+    }
 }

@@ -8,15 +8,15 @@ namespace TELTAVIO.Data.V3.Core
     #region Static
     public static readonly TableVersion DefaultVersion = new TableVersion(1, 3, 0, 0);
     /// <summary>
-    /// The header is 48 bytes: an 8-byte begin tag, 4 version bytes, four 8-byte values, and a
+    /// The header is 52 bytes: a 12-byte begin tag, 4 version bytes, four 8-byte values, and a
     /// 4-byte end tag.
     /// </summary>
-    public static readonly int Length = (8 + 4) + (sizeof(ulong) * 2) + (sizeof(long) * 2) + 4;
+    public static readonly int Length = (FormatTagBegin_Length + 4) + (sizeof(ulong) * 2) + (sizeof(long) * 2) + 4;
     #endregion
 
     #region Definition
-    public const int FormatTagBegin_Length = 8;
-    private string pFormatTagBegin = "########";
+    public const int FormatTagBegin_Length = 12;
+    private string pFormatTagBegin = "############";
     public const int FormatTagEnd_Length = 4;
     private string pFormatTagEnd = "####";
     public const int Version_Length = 4;
