@@ -1,0 +1,130 @@
+// Stand-in for the outside library SK.UserMessage, written from its callers in 001_ZenveRex and
+// 004_TELTAVIOGui: WPF message boxes for information, questions, input and system errors, and an
+// error log file that keeps only the last MaximumLogs entries.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Windows;
+
+namespace SK.UserMessage
+{
+    public enum UserMessageResult
+    {
+        Yes,
+        No
+    }
+
+    public static class UserMessages
+    {
+        // Every log entry starts with a line that begins with this mark.
+        private const string EntryMark = "#### ";
+        private static readonly object logLock = new object();
+
+        public static bool ShowWindowTopmost { get; set; }
+        public static bool EnabledErrorLog { get; set; }
+        public static string ErrorLogFilename { get; set; }
+        public static int MaximumLogs { get; set; } = 200;
+        public static bool WriteSystemErrorsToErrorLog { get; set; }
+        public static bool WriteDebugOutput { get; set; }
+
+        public static void ShowInfo(string message)
+        {
+            ShowInfo("Information", message);
+        }
+
+        public static void ShowInfo(string caption, string message)
+        {
+            Show(message, caption, MessageBoxButton.OK, MessageBoxImage.Information);
+        }
+
+        public static UserMessageResult ShowQuestion(string message)
+        {
+            MessageBoxResult result = Show(message, "Frage", MessageBoxButton.YesNo, MessageBoxImage.Question);
+            return result == MessageBoxResult.Yes ? UserMessageResult.Yes : UserMessageResult.No;
+        }
+
+        public static void ShowInputError(string message)
+        {
+            Show(message, "Eingabefehler", MessageBoxButton.OK, MessageBoxImage.Warning);
+        }
+
+        public static void ShowInputError(string message, Exception ex)
+        {
+            ShowInputError(ex == null ? message : message + Environment.NewLine + Environment.NewLine + ex.Message);
+        }
+
+        public static void ShowSystemError(Exception ex)
+        {
+            ShowSystemError(ex.Message, ex);
+        }
+
+        public static void ShowSystemError(string message)
+        {
+            ShowSystemError(message, (string)null);
+        }
+
+        public static void ShowSystemError(string message, Exception ex)
+        {
+            if (WriteSystemErrorsToErrorLog)
+                ErrorLog("SystemError", message, ex);
+            Show(ex == null || ex.Message == message ? message : message + Environment.NewLine + Environment.NewLine + ex.Message,
+                "Systemfehler", MessageBoxButton.OK, MessageBoxImage.Error);
+        }
+
+        public static void ShowSystemError(string message, string details)
+        {
+            string text = string.IsNullOrEmpty(details) ? message : message + Environment.NewLine + Environment.NewLine + details;
+            if (WriteSystemErrorsToErrorLog)
+                ErrorLog("SystemError", text);
+            Show(text, "Systemfehler", MessageBoxButton.OK, MessageBoxImage.Error);
+        }
+
+        /// <summary>
+        /// Appends an entry to the error log file; when the file then holds more than MaximumLogs
+        /// entries, the oldest ones are dropped.
+        /// </summary>
+        public static void ErrorLog(string source, string text, Exception ex = null)
+        {
+            StringBuilder entry = new StringBuilder();
+            entry.AppendLine(EntryMark + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + source);
+            entry.AppendLine(text);
+            if (ex != null)
+                entry.AppendLine(ex.ToString());
+
+            if (WriteDebugOutput)
+                System.Diagnostics.Debug.Write(entry.ToString());
+            if (!EnabledErrorLog || string.IsNullOrEmpty(ErrorLogFilename))
+                return;
+
+            try
+            {
+                lock (logLock)
+                {
+                    List<string> entries = new List<string>();
+                    if (File.Exists(ErrorLogFilename))
+                    {
+                        foreach (string old in File.ReadAllText(ErrorLogFilename, Encoding.UTF8).Split(new string[] { EntryMark }, StringSplitOptions.RemoveEmptyEntries))
+                            entries.Add(EntryMark + old);
+                    }
+                    entries.Add(entry.ToString());
+                    if (MaximumLogs > 0 && entries.Count > MaximumLogs)
+                        entries.RemoveRange(0, entries.Count - MaximumLogs);
+                    File.WriteAllText(ErrorLogFilename, string.Concat(entries), Encoding.UTF8);
+                }
+            }
+            catch (Exception logEx)
+            {
+                // The log is called from catch blocks; a failing log must not raise a new error there.
+                System.Diagnostics.Debug.WriteLine("ErrorLog: " + logEx.Message);
+            }
+        }
+
+        private static MessageBoxResult Show(string message, string caption, MessageBoxButton button, MessageBoxImage image)
+        {
+            // WPF offers no topmost flag of its own; a box on the default desktop is shown above all windows.
+            return MessageBox.Show(message, caption, button, image, MessageBoxResult.None,
+                ShowWindowTopmost ? MessageBoxOptions.DefaultDesktopOnly : MessageBoxOptions.None);
+        }
+    }
+}
