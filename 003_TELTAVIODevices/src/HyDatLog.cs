@@ -209,12 +209,22 @@ namespace TELTAVIO.Devices
         /// </summary>
         public override void Open()
         {
-            base.Open();
-            string serialNumber = this.ReadSerialNumber();
-            this.pSerialNumber = serialNumber;
-            this.pFirmwareVersion = this.ReadFirmwareVersion();
-            // The return value of DeviceValidation does not influence Open.
-            this.DeviceValidation();
+            bool opened = false;
+            try
+            {
+                base.Open();
+                string serialNumber = this.ReadSerialNumber();
+                this.pSerialNumber = serialNumber;
+                this.pFirmwareVersion = this.ReadFirmwareVersion();
+                // The return value of DeviceValidation does not influence Open.
+                this.DeviceValidation();
+                opened = true;
+            }
+            finally
+            {
+                // As PreDatLog.Open: a failed open closes the port again, so Open can be retried.
+                if (!opened && IsOpen) { try { Close(); } catch (Exception) { } }
+            }
         }
 
         public override bool DeviceValidation()
