@@ -396,7 +396,7 @@ namespace TELTAVIO.Gui
                         // system errors.
                         if (device != null)
                         {
-                            UserMessages.ShowInputError(string.Format(Utils.LanguageManager["Error_Msg_DataloggerOpen"]), device.PortName);
+                            UserMessages.ShowInputError(string.Format(Utils.LanguageManager["Error_Msg_DataloggerOpen"], device.PortName));
                         }
                         else
                         {

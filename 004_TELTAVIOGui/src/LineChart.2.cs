@@ -4,11 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using TELTAVIO.Gui.Chart;
-using TELTAVIO.Database;
-using TELTAVIO.Database.MMSystem;
 using System.Windows.Shapes;
 using System.Windows.Media;
-using TELTAVIO.TLM;
 using System.Diagnostics;
 
 namespace TELTAVIO.Gui

@@ -121,7 +121,7 @@ namespace TELTAVIO.Gui
                         GPGGAData gps_start = null;
                         GPGGAData gps_stop = null;
 
-                        DataAdapter.SelectGPGGAData(RecordID, ref gps_start, ref gps_stop);
+                        DataAdapter.SelectGPGGAData(RecordID, out gps_start, out gps_stop);
 
                         HyDatLogGPSStart = gps_start;
                         HyDatLogGPSStop = gps_stop;
@@ -479,7 +479,7 @@ namespace TELTAVIO.Gui
                                 // convert to liter per any unit or cubic meter per hour
                                 switch (FlowValueConverter.Unit)
                                 {
-                                    case FlowUnit.CubikMeterPerHour: break;
+                                    case FlowUnit.CubicMeterPerHour: break;
                                     case FlowUnit.LiterPerSecond: value = FlowValueConverter.ConvertCubicMeterPerHourToLiterPerSecond(value); break;
                                     case FlowUnit.LiterPerMinute: value = FlowValueConverter.ConvertCubicMeterPerHourToLiterPerMinute(value); break;
                                 }
@@ -787,7 +787,7 @@ namespace TELTAVIO.Gui
                 // convert minimum of flow in to cubic/hr
                 switch (FlowValueConverter.Unit)
                 {
-                    case FlowUnit.CubikMeterPerHour: break;
+                    case FlowUnit.CubicMeterPerHour: break;
                     case FlowUnit.LiterPerSecond: _min_flow = FlowValueConverter.ConvertLiterPerSecondToCubicMeterPerHour(_min_flow); break;
                     case FlowUnit.LiterPerMinute: _min_flow = FlowValueConverter.ConvertLiterPerMinuteToCubicMeterPerHour(_min_flow); break;
                 }
@@ -806,7 +806,7 @@ namespace TELTAVIO.Gui
                 // convert maximum of flow in to cubic/hr
                 switch (FlowValueConverter.Unit)
                 {
-                    case FlowUnit.CubikMeterPerHour: break;
+                    case FlowUnit.CubicMeterPerHour: break;
                     case FlowUnit.LiterPerSecond: _max_flow = FlowValueConverter.ConvertLiterPerSecondToCubicMeterPerHour(_max_flow); break;
                     case FlowUnit.LiterPerMinute: _max_flow = FlowValueConverter.ConvertLiterPerMinuteToCubicMeterPerHour(_max_flow); break;
                 }                

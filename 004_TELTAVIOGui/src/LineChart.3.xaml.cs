@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Diagnostics;
 using System.Data;
 
-using TELTAVIO.Data.V3;
 using System.Windows.Media.Animation;
 using TELTAVIO.Gui.Chart;
 
@@ -19,72 +18,7 @@ namespace TELTAVIO.Gui
     /// </summary>
     public partial class LineChart : Grid
     {
-        #region Declarations
-
-        /// <summary>
-        /// Set to false once RefreshYAxis has recomputed all value ranges.
-        /// </summary>
-        private bool pInvalidateYAxisRange = false;
-
-        /// <summary>
-        /// Start of the visible time range, in the same unit as a record's Interval. Null means the
-        /// range starts at the first point.
-        /// </summary>
-        public float? XAxis_Minimum { get; set; }
-
-        /// <summary>
-        /// End of the visible time range. Null means the range runs to the last point.
-        /// </summary>
-        public float? XAxis_Maximum { get; set; }
-
-        public TELTAVIODataAdapter DataAdapter { get; set;}
-
-        /// <summary>
-        /// Bounds of the pressure values inside the visible range. They are null until RefreshYAxis
-        /// finds a point.
-        /// </summary>
-        protected double? SmallestPreasure { get; set; }
-
-        protected double? GreatestPreasure { get; set; }
-
-        public double? SmallestFlow { get; set; }
-
-        public double? GreatestFlow { get; set; }
-
-        protected double? SmallestTemperature { get; set; }
-
-        protected double? GreatestTemperature { get; set; }
-
-        protected double? SmallestPulse { get; set; }
-
-        protected double? GreatestPulse { get; set; }
-
-        protected double? SmallestTurbidity { get; set; }
-
-        protected double? GreatestTurbidity { get; set; }
-
-        protected double? SmallestConductivity { get; set; }
-
-        protected double? GreatestConductivity { get; set; }
-
-        #endregion
-
         #region Color
-
-        private Brush[] pTemperatureLineBrushes;
-        private int pTemperatureLineBrushes_Index = 0;
-
-        private Brush[] pPulseLineBrushes;
-        private int pPulseLineBrushes_Index = 0;
-
-        private Brush[] pFlowLineBrushes;
-        private int pFlowLineBrushes_Index = 0;
-
-        private Brush[] pTurbidityLineBrushes;
-        private int pTurbidityLineBrushes_Index = 0;
-
-        private Brush[] pConductivityLineBrushes;
-        private int pConductivityLineBrushes_Index = 0;
 
         /// <summary>
         /// Hands out temperature brushes in round-robin order, wrapping to the first one after the

@@ -7,14 +7,11 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
-using SK.DNF49.Controls.Textbox;
 using SK.UserMessage;
 
 using TELTAVIO.Gui.Chart;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using TELTAVIO.Devices.DbController;
-using TELTAVIO.Data.DataSets;
 
 namespace TELTAVIO.Gui
 {
@@ -498,8 +495,8 @@ namespace TELTAVIO.Gui
         }
 
         /// <summary>
-        /// Only pressure, temperature, flow and pulse are mapped here. Turbidity, conductivity and
-        /// None all fall to the default and yield NaN.
+        /// Only pressure, temperature, flow and pulse are mapped here. Percent falls to the default
+        /// and yields NaN.
         /// </summary>
         double GetValueFromTime(DateTime t, Chart.ChartMarkAxisReference axisRef)
         {
@@ -523,7 +520,6 @@ namespace TELTAVIO.Gui
                     lineType = Chart.LineChartType.Pulse;                    
                     break;
 
-                case Chart.ChartMarkAxisReference.None:
                 default:
                     return double.NaN;
             }

@@ -15,47 +15,6 @@ namespace TELTAVIO.Gui
     /// </summary>
     public partial class LineChart
     {
-        #region Public members
-
-        public double? SelectedPreasureDiffBegin { get; set; }
-        public double? SelectedPreasureDiffEnd { get; set; }
-        public double? SelectedPreasureDiff { get; set; }
-
-        public float? XAxis_Minimum { get; set; }
-        public float? XAxis_Maximum { get; set; }
-
-        #endregion
-
-        #region Protected members
-
-        internal bool IsChartSynchronizeEnable { get; set; }
-
-        protected uint? SmallestInterval { get; set; }
-
-        protected Chart.ChartMarkItem SelectedPresureDiffMarkBegin { get; set; }
-        protected TELTAVIO.Gui.Chart.ChartMarkItem SelectedPresureDiffMarkEnd { get; set; }
-
-        #endregion
-
-        #region Private members
-
-        private bool pIsReportChart = false;
-
-        private System.Windows.Input.Cursor pDefaultCursor = null;
-
-        private LineChart.MouseOperationType pMouseOperation = MouseOperationType.None;
-        private System.Windows.Shapes.Rectangle pRact_XAxisRangeSelection;
-        private uint pSelectedXAxisRangeStart = 0;
-
-        private System.DateTime pSelectedXAxisTime;
-        private System.Windows.Point? pSelectedMarkPosition = null;
-
-        private MouseMoveOperytionType pMouseMoveOperation = MouseMoveOperytionType.None;
-        private TELTAVIO.Gui.Chart.LineChartData pSelectedLineIntervalViewData = null;
-        private System.Windows.Shapes.Shape pLineIntervalViewShape = null;
-
-        #endregion
-
         #region Private methods
 
         /// <summary>
@@ -149,7 +108,7 @@ namespace TELTAVIO.Gui
                                 // The hovered pressure value is treated as bar and converted to
                                 // millibar here because the pressure axis is scaled in the unit
                                 // the converter shows.
-                                switch (this.PreasureValueConverter.Unit)
+                                switch (PreasureValueConverter.Unit)
                                 {
                                     case PreasureUnit.Bar:
                                         {
@@ -157,7 +116,7 @@ namespace TELTAVIO.Gui
                                         }
                                     case PreasureUnit.MilliBar:
                                         {
-                                            px = this.PreasureValueConverter.ConvertBarToMilliBar(px);
+                                            px = PreasureValueConverter.ConvertBarToMilliBar(px);
                                             break;
                                         }
                                 }
@@ -189,7 +148,7 @@ namespace TELTAVIO.Gui
                                 double px = this.MouseOverPreasureIntervalValue.Value;
 
 
-                                switch (this.PreasureValueConverter.Unit)
+                                switch (PreasureValueConverter.Unit)
                                 {
                                     case PreasureUnit.Bar:
                                         {
@@ -197,7 +156,7 @@ namespace TELTAVIO.Gui
                                         }
                                     case PreasureUnit.MilliBar:
                                         {
-                                            px = this.PreasureValueConverter.ConvertBarToMilliBar(px);
+                                            px = PreasureValueConverter.ConvertBarToMilliBar(px);
                                             break;
                                         }
                                 }
@@ -454,7 +413,7 @@ namespace TELTAVIO.Gui
                         // The series value is turned from millibar into bar so Position.Y is
                         // always held in bar; InsertMarkToCanvas converts it back before mapping
                         // to the axis.
-                        switch (this.PreasureValueConverter.Unit)
+                        switch (PreasureValueConverter.Unit)
                         {
                             case PreasureUnit.Bar:
                                 {
@@ -462,7 +421,7 @@ namespace TELTAVIO.Gui
                                 }
                             case PreasureUnit.MilliBar:
                                 {
-                                    getYValue = this.PreasureValueConverter.ConvertMilliBarToBar(getYValue);
+                                    getYValue = PreasureValueConverter.ConvertMilliBarToBar(getYValue);
                                     break;
                                 }
                         }
@@ -491,16 +450,16 @@ namespace TELTAVIO.Gui
 
                         // Flow marks keep Position.Y in cubic metres per hour; any other unit
                         // falls through unchanged.
-                        switch (this.FlowValueConverter.Unit)
+                        switch (FlowValueConverter.Unit)
                         {
                             case FlowUnit.LiterPerMinute:
                                 {
-                                    getYValue = this.FlowValueConverter.ConvertLiterPerMinuteToCubicMeterPerHour(getYValue);
+                                    getYValue = FlowValueConverter.ConvertLiterPerMinuteToCubicMeterPerHour(getYValue);
                                     break;
                                 }
                             case FlowUnit.LiterPerSecond:
                                 {
-                                    getYValue = this.FlowValueConverter.ConvertLiterPerSecondToCubicMeterPerHour(getYValue);
+                                    getYValue = FlowValueConverter.ConvertLiterPerSecondToCubicMeterPerHour(getYValue);
                                     break;
                                 }
                         }
@@ -693,7 +652,7 @@ namespace TELTAVIO.Gui
 
                         // Position.Y is kept in bar, so with a millibar display it is scaled up
                         // before mapping onto the pressure axis; a bar display needs no change.
-                        switch (this.PreasureValueConverter.Unit)
+                        switch (PreasureValueConverter.Unit)
                         {
                             case PreasureUnit.Bar:
                                 {
@@ -701,7 +660,7 @@ namespace TELTAVIO.Gui
                                 }
                             case PreasureUnit.MilliBar:
                                 {
-                                    px = this.PreasureValueConverter.ConvertBarToMilliBar(px);
+                                    px = PreasureValueConverter.ConvertBarToMilliBar(px);
                                     break;
                                 }
                         }
@@ -726,16 +685,16 @@ namespace TELTAVIO.Gui
 
                         // Reverses the conversion made in CreateMark so the stored cubic metres
                         // per hour value lands on the flow axis in its displayed unit.
-                        switch (this.FlowValueConverter.Unit)
+                        switch (FlowValueConverter.Unit)
                         {
                             case FlowUnit.LiterPerMinute:
                                 {
-                                    getYValue = this.FlowValueConverter.ConvertCubicMeterPerHourToLiterPerMinute(getYValue);
+                                    getYValue = FlowValueConverter.ConvertCubicMeterPerHourToLiterPerMinute(getYValue);
                                     break;
                                 }
                             case FlowUnit.LiterPerSecond:
                                 {
-                                    getYValue = this.FlowValueConverter.ConvertCubicMeterPerHourToLiterPerSecond(getYValue);
+                                    getYValue = FlowValueConverter.ConvertCubicMeterPerHourToLiterPerSecond(getYValue);
                                     break;
                                 }
                         }

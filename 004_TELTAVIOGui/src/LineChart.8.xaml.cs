@@ -12,7 +12,6 @@ namespace TELTAVIO.Gui
     public partial class LineChart : Grid
     {
         #region public LineChart.GPSStart (DependencyProperty)
-        public GPGGAData HyDatLogGPSStart { get; set; }
 
         /// <summary>
         /// The name passed to Register must match the string used in bindings and XAML exactly.
@@ -26,7 +25,6 @@ namespace TELTAVIO.Gui
         #endregion
 
         #region public GPGGAData GPSStop (DependencyProperty)
-        public GPGGAData HyDatLogGPSStop { get; set; }
 
         public static readonly DependencyProperty HyDatLogGPSStop_Property = 
             DependencyProperty.Register("HyDatLogGPSStop",
@@ -38,7 +36,6 @@ namespace TELTAVIO.Gui
 
 
         #region UserControls (Misctool)
-        public string TotalFlow { get; set; }
 
         /// <summary>
         /// An empty string, not null, is the default, so a binding to this text shows nothing
@@ -54,7 +51,6 @@ namespace TELTAVIO.Gui
         /// A pressure difference uses three values: the begin reading, the end reading and the
         /// difference. All three start as null until a selection supplies them.
         /// </summary>
-        public double? SelectedPreasureDiffBegin { get; set; }
 
         public static readonly DependencyProperty SelectedPreasureDiffBegin_Property =
             DependencyProperty.Register("SelectedPreasureDiffBegin",
@@ -62,7 +58,6 @@ namespace TELTAVIO.Gui
                                         typeof(LineChart),
                                         new FrameworkPropertyMetadata(null));
 
-        public double? SelectedPreasureDiffEnd { get; set; }
 
         public static readonly DependencyProperty SelectedPreasureDiffEnd_Property =
             DependencyProperty.Register("SelectedPreasureDiffEnd",
@@ -70,7 +65,6 @@ namespace TELTAVIO.Gui
                                         typeof(LineChart),
                                         new FrameworkPropertyMetadata(null));
 
-        public double? SelectedPreasureDiff { get; set; }
 
         public static readonly DependencyProperty SelectedPreasureDiff_Property =
             DependencyProperty.Register("SelectedPreasureDiff",
@@ -80,7 +74,6 @@ namespace TELTAVIO.Gui
 
         #endregion
         #region public String ChartTitle (DependencyProperty)
-        public string ChartTitle { get; set; }
 
         /// <summary>
         /// The default title is the fixed text shown until a caller supplies one. Changing it
@@ -96,7 +89,6 @@ namespace TELTAVIO.Gui
 
         #endregion
         #region public Uri LogoPath (DependencyProperty)
-        public Uri LogoPath { get; set; }
         /// <summary>
         /// A null default means no logo until a Uri is given.
         /// </summary>
@@ -107,7 +99,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(null));
         #endregion
         #region public LogoWidth (DependencyProperty)
-        public double LogoWidth { get; set; }
         /// <summary>
         /// The default must be a double literal. With the int 64, Register would throw at type load
         /// because the default does not match typeof(double).
@@ -119,7 +110,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(64.0));
         #endregion
         #region public LogoHeight (DependencyProperty)
-        public double LogoHeight { get; set; }
         /// <summary>
         /// Same rule as LogoWidth: 64.0, not 64, or the registration fails when the type is loaded.
         /// </summary>
@@ -130,7 +120,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(64.0));
         #endregion
         #region public MesurementName (DependencyProperty)
-        public string MesurementName { get; set; }
         /// <summary>
         /// This is text, so the caller formats it. The control does no parsing.
         /// </summary>
@@ -141,7 +130,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty));
         #endregion
         #region public ExecuteFrom (DependencyProperty)
-        public string ExecuteFrom { get; set; }
         public static readonly DependencyProperty ExecuteFrom_Property =
             DependencyProperty.Register("ExecuteFrom",
                                         typeof(string),
@@ -149,7 +137,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty));
         #endregion
         #region public string ExecuteFor (DependencyProperty)
-        public string ExecuteFor { get; set; }
         public static readonly DependencyProperty ExecuteFor_Property =
             DependencyProperty.Register("ExecuteFor",
                                         typeof(string),
@@ -157,7 +144,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public DateTime MeasureStartTime (DependencyProperty)
-        public DateTime MeasureStartTime { get; set; }
         /// <summary>
         /// DateTime.Now is read once, when the static field is set up, and not when a control is
         /// created. Every instance that never sets this value shares that one type-load time as its
@@ -170,7 +156,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(DateTime.Now));
         #endregion
         #region public MeasureStopTime (DependencyProperty)
-        public DateTime MeasureStopTime { get; set; }
         /// <summary>
         /// Same rule as MeasureStartTime. Because both defaults are read in field order, the stop
         /// default can fall a moment after the start default, never before it.
@@ -182,7 +167,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(DateTime.Now));
         #endregion
         #region public string MeasurementCount (DependencyProperty)
-        public string MeasurementCount { get; set; }
         /// <summary>
         /// The count is held as a string, already formatted for display. The control does no
         /// arithmetic on it.
@@ -194,7 +178,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public string MeasureInterval (DependencyProperty)
-        public string MeasureInterval { get; set; }
         public static readonly DependencyProperty MeasureInterval_Property =
             DependencyProperty.Register("MeasureInterval",
                                         typeof(string),
@@ -202,7 +185,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public string PreasureMinimum (DependencyProperty)
-        public string PreasureMinimum { get; set; }
         /// <summary>
         /// The min, max and sum values below are display strings, not numbers. The numeric extremes
         /// used for scaling are the nullable double properties further down.
@@ -214,7 +196,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public string PreasureMaximum (DependencyProperty)
-        public string PreasureMaximum { get; set; }
         public static readonly DependencyProperty PreasureMaximum_Property =
             DependencyProperty.Register("PreasureMaximum",
                                         typeof(string),
@@ -222,7 +203,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public string PreasureDiff (DependencyProperty)
-        public string PreasureDiff { get; set; }
         public static readonly DependencyProperty PreasureDiff_Property =
             DependencyProperty.Register("PreasureDiff",
                                         typeof(string),
@@ -230,7 +210,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public string TemperatureMinimum (DependencyProperty)
-        public string TemperatureMinimum { get; set; }
         public static readonly DependencyProperty TemperatureMinimum_Property =
             DependencyProperty.Register("TemperatureMinimum",
                                         typeof(string),
@@ -238,7 +217,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public string TemperatureMaximum (DependencyProperty)
-        public string TemperatureMaximum { get; set; }
         public static readonly DependencyProperty TemperatureMaximum_Property =
             DependencyProperty.Register("TemperatureMaximum",
                                         typeof(string),
@@ -246,7 +224,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public string PulseSum (DependencyProperty)
-        public string PulseSum { get; set; }
         /// <summary>
         /// This is a sum, not a minimum or maximum. Like the others it arrives preformatted.
         /// </summary>
@@ -257,7 +234,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public string FlowMinimum (DependencyProperty)
-        public string FlowMinimum { get; set; }
         public static readonly DependencyProperty FlowMinimum_Property =
             DependencyProperty.Register("FlowMinimum",
                                         typeof(string),
@@ -265,7 +241,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public string FlowMaximum (DependencyProperty)
-        public string FlowMaximum { get; set; }
         public static readonly DependencyProperty FlowMaximum_Property =
             DependencyProperty.Register("FlowMaximum",
                                         typeof(string),
@@ -273,7 +248,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public string TurbidityMinimum (DependencyProperty)
-        public string TurbidityMinimum { get; set; }
         public static readonly DependencyProperty TurbidityMinimum_Property =
             DependencyProperty.Register("TurbidityMinimum",
                                         typeof(string),
@@ -281,7 +255,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public string TurbidityMaximum (DependencyProperty)
-        public string TurbidityMaximum { get; set; }
         public static readonly DependencyProperty TurbidityMaximum_Property =
             DependencyProperty.Register("TurbidityMaximum",
                                         typeof(string),
@@ -289,7 +262,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public string ConductivityMinimum (DependencyProperty)
-        public string ConductivityMinimum { get; set; }
         public static readonly DependencyProperty ConductivityMinimum_Property =
             DependencyProperty.Register("ConductivityMinimum",
                                         typeof(string),
@@ -297,7 +269,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public string ConductivityMaximum (DependencyProperty)
-        public string ConductivityMaximum { get; set; }
         public static readonly DependencyProperty ConductivityMaximum_Property =
             DependencyProperty.Register("ConductivityMaximum",
                                         typeof(string),
@@ -305,7 +276,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(string.Empty)); 
         #endregion
         #region public DataTable RecordSource (DependencyProperty)
-        public DataTable RecordSource { get; set; }
         /// <summary>
         /// Registered with a change callback. Assigning a new DataTable instance to this property
         /// runs OnRecordSourceProperty_Changed. Assigning the same instance again does not, because
@@ -319,7 +289,6 @@ namespace TELTAVIO.Gui
         #endregion
 
         #region public Nullable<float> XAxis_Minimum (DependencyProperty)
-        public Nullable<float> XAxis_Minimum { get; set; }
         /// <summary>
         /// Registered with PropertyMetadata and a change callback. Null is the default and a legal
         /// value, so OnXAxis_MinimumValueChanged has to accept it.
@@ -331,7 +300,6 @@ namespace TELTAVIO.Gui
                                         new PropertyMetadata(null, OnXAxis_MinimumValueChanged));
         #endregion
         #region public Nullable<float> XAxis_Maximum (DependencyProperty)
-        public Nullable<float> XAxis_Maximum { get; set; }
 
         /// <summary>
         /// Mirrors XAxis_Minimum: also nullable, with its own callback. The two limits are set one
@@ -345,7 +313,6 @@ namespace TELTAVIO.Gui
                                         new PropertyMetadata(null, OnXAxis_MaximumValueChanged));
         #endregion
         #region public Nullable<double> SmallestFlow (DependencyProperty)
-        public Nullable<double> SmallestFlow { get; set; }
         /// <summary>
         /// default(Nullable&lt;double&gt;) is null, so "no value yet" is told apart from a real
         /// flow of 0.
@@ -357,7 +324,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(default(Nullable<double>)));
         #endregion
         #region public Nullable<double> GreatestFlow (DependencyProperty)
-        public Nullable<double> GreatestFlow { get; set; }
         public static readonly DependencyProperty GreatestFlow_Property =
             DependencyProperty.Register("GreatestFlow",
                                         typeof(Nullable<double>),
@@ -369,7 +335,6 @@ namespace TELTAVIO.Gui
         /// The accessor is protected, but the registration is public, so code outside the class can
         /// still reach the value through the DependencyProperty field.
         /// </summary>
-        protected Nullable<double> SmallestTemperature { get; set; }
         public static readonly DependencyProperty SmallestTemperature_Property =
             DependencyProperty.Register("SmallestTemperature",
                                         typeof(Nullable<double>),
@@ -377,7 +342,6 @@ namespace TELTAVIO.Gui
                                         new FrameworkPropertyMetadata(default(Nullable<double>)));
         #endregion
         #region protected Nullable<double> GreatestTemperature (DependencyProperty)
-        protected Nullable<double> GreatestTemperature { get; set; }
         public static readonly DependencyProperty GreatestTemperature_Property =
             DependencyProperty.Register("GreatestTemperature",
                                         typeof(Nullable<double>),

@@ -71,6 +71,32 @@ namespace TELTAVIO.Gui
         private Shape pLineIntervalViewShape = null;
         private Point? pLastSelectedLineIntervalViewPoint = null;
         private DateTime? pRTM_StartTime = null;
+
+        // Backing fields of the events and properties in the other parts of this class.
+        private EventHandler aj;
+        private ChartAxis ap;
+        private ChartAxis aq;
+        private ChartAxis ar;
+        private Dictionary<UInt64, RecordLineState> at;
+        private ObservableCollection<ChartMarkItem> au;
+        private ObservableCollection<LineChartData> av;
+        private Dictionary<UInt64, DataTable> aw;
+        private DateTime? ax;
+        private DateTime? ay;
+        private double? az;
+        private double? ba;
+        private double? bb;
+        private double? bc;
+        private double? bd;
+        private double? be;
+        private double? bf;
+        private double? bg;
+        private uint? bh;
+        private ChartMarkItem bi;
+        private ChartMarkItem bj;
+        private double? bk;
+        private LinkedList<DataLoggerMeasurement> bl;
+        private bool bm;
         #endregion
 
         #region Constructors

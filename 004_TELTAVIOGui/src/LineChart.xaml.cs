@@ -11,11 +11,6 @@ namespace TELTAVIO.Gui
 
     using TELTAVIO.Devices;
     using TELTAVIO.Gui.Chart;
-    using TELTAVIO.Gui.RecordValues;
-
-    using SK.Controls;
-
-    using TLM;
 
     public partial class LineChart : Grid
     {

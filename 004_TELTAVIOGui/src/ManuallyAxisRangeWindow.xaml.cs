@@ -9,8 +9,8 @@ namespace TELTAVIO.Gui {
     public partial class ManuallyAxisRangeWindow : Window {
 
       /// <summary>
-      /// Minimum and Maximum are not bound to the two pickers in the markup; the caller reads and
-      /// writes them.
+      /// Minimum and Maximum are bound two-way to the two pickers in the markup; the caller sets
+      /// them before ShowDialog and reads them after.
       /// </summary>
       public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register("Minimum", typeof(DateTime), typeof(ManuallyAxisRangeWindow), new FrameworkPropertyMetadata(DateTime.Now));
       public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register("Maximum", typeof(DateTime), typeof(ManuallyAxisRangeWindow), new FrameworkPropertyMetadata(DateTime.Now));

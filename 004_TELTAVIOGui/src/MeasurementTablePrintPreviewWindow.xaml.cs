@@ -10,16 +10,12 @@ using System.Drawing.Printing;
 using System.Windows.Xps.Serialization;
 using System.Windows.Xps.Packaging;
 using System.Diagnostics;
-using System.Windows.Controls.DataVisualization;
-using System.Windows.Controls.DataVisualization.Charting;
-using System.Windows.Controls.DataVisualization.Charting.Primitives;
 using System.Windows.Markup;
 using System.Windows.Interop;
 using System.Windows.Shell;
 using System.Globalization;
 using System.Data;
 using TELTAVIO.Devices;
-using SK.UserMessage;
 using System.Windows.Media.Effects;
 using TELTAVIO.Gui.Chart;
 
@@ -49,7 +45,7 @@ namespace TELTAVIO.Gui
       /// Default page border is 80 left, 30 top, 20 right and 10 bottom, in device-independent
       /// units.
       /// </summary>
-      private static readonly DependencyProperty PageBorder_Property = DependencyProperty.Register("PageBorder", typeof(Thickness), typeof(HyDatLogLineChartPrintPreviewWindow), new FrameworkPropertyMetadata(new Thickness(80, 30, 20, 10)));
+      private static readonly DependencyProperty PageBorder_Property = DependencyProperty.Register("PageBorder", typeof(Thickness), typeof(MeasurementTablePrintPreviewWindow), new FrameworkPropertyMetadata(new Thickness(80, 30, 20, 10)));
 
       public DataTable DataSource { get; set; }
 

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Windows;
 using TELTAVIO.Devices;
 using TELTAVIO.Data.V3;
-using TELTAVIO.Data.Util;
 
 namespace TELTAVIO.Gui
 {

@@ -1,12 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using SK.UserMessage;
-using SK.Logging;
 using TELTAVIO.Devices;
-using SK.Utilities;
-using System.Windows.Controls.DataVisualization;
-using System.Windows.Controls.DataVisualization.Charting;
-using System.Windows.Controls.DataVisualization.Charting.Primitives;
 
 namespace TELTAVIO.Gui.Chart
 {
@@ -28,5 +22,9 @@ namespace TELTAVIO.Gui.Chart
       Database ,
       RealTime ,
       RealTimeFinish,
+      /// <summary>
+      /// The chart of a running real-time measurement; the same mode as RealTime.
+      /// </summary>
+      OnlineMeasuring = RealTime,
    }
 }
