@@ -1,7 +1,6 @@
 using System.Windows;
 
 using System.Windows.Threading;
-using SK.Controls.Tools.Dispatcher;
 
 namespace ZenveRex
 {

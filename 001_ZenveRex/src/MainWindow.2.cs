@@ -15,7 +15,6 @@ using SK.Controls.TextBox.DNF4;
 using PELBEZA.ColorPicker;
 using System.Drawing.Printing;
 using System.Windows.Markup;
-using Test_Client.PrintReport.Config;
 using System.Drawing.Imaging;
 using System.Windows.Threading;
 
@@ -191,17 +190,5 @@ namespace ZenveRex
 
 
         #endregion
-
-
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0"), System.Diagnostics.DebuggerNonUserCodeAttribute] public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/LOG-Control;component/mainwindow.xaml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
     }
 }

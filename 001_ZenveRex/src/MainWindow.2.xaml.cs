@@ -620,7 +620,7 @@ namespace ZenveRex
             try
             {
                 if (SelectedChart == null)
-                    throw new Com.UserException(this.MainLanguageManager["Error_Msg_NoChartPageSelected"]);
+                    throw new Com.UserException(MainLanguageManager["Error_Msg_NoChartPageSelected"]);
 
                 SelectedChart.EditHeaderInfo();
             }
@@ -639,7 +639,7 @@ namespace ZenveRex
             try
             {
                 if (SelectedChart == null)
-                    throw new Com.UserException(this.MainLanguageManager["Error_Msg_NoChartPageSelected"]);
+                    throw new Com.UserException(MainLanguageManager["Error_Msg_NoChartPageSelected"]);
 
                 SelectedChart.PrintChart();
             }
@@ -661,7 +661,7 @@ namespace ZenveRex
 			try
 			{
 				if (SelectedChart == null)
-					throw new Com.UserException(this.MainLanguageManager["Error_Msg_NoChartPageSelected"]);
+					throw new Com.UserException(MainLanguageManager["Error_Msg_NoChartPageSelected"]);
 
 				SelectedChart.SelectXAxisRange();
 			}
@@ -680,7 +680,7 @@ namespace ZenveRex
 			try
 			{
 				if (SelectedChart == null)
-					throw new Com.UserException(this.MainLanguageManager["Error_Msg_NoChartPageSelected"]);
+					throw new Com.UserException(MainLanguageManager["Error_Msg_NoChartPageSelected"]);
 
 				SelectedChart.UnselectXAxisRange();
 			}
@@ -699,7 +699,7 @@ namespace ZenveRex
 			try
 			{
 				if (SelectedChart == null)
-					throw new Com.UserException(this.MainLanguageManager["Error_Msg_NoChartPageSelected"]);
+					throw new Com.UserException(MainLanguageManager["Error_Msg_NoChartPageSelected"]);
 
 				SelectedChart.InsertTextMark();
 			}
@@ -718,7 +718,7 @@ namespace ZenveRex
 			try
 			{
 				if (SelectedChart == null)
-					throw new Com.UserException(this.MainLanguageManager["Error_Msg_NoChartPageSelected"]);
+					throw new Com.UserException(MainLanguageManager["Error_Msg_NoChartPageSelected"]);
 
 				SelectedChart.InsertPresureDiff();
 			}
@@ -1011,11 +1011,6 @@ namespace ZenveRex
             // The GUI library reads its texts through this shared manager, so this assignment must
             // happen before any Com.Utils.LanguageManager lookup.
             TELTAVIO.Gui.Utils.LanguageManager = MainLanguageManager;
-        }
-
-        public ProgramOptions ProgramOptions
-        {
-            get { return programOptions; }
         }
 
         #endregion

@@ -12,9 +12,7 @@ using System.Windows.Threading;
 
 
 using TELTAVIO.Devices;
-using TELTAVIO.Gui.Dialogs.EventArguments;
 using PELBEZA.ProgressInterface;
-using ZenveRex.Dialogs;
 
 using SK.UserMessage;
 using PELBEZA.ColorPicker;

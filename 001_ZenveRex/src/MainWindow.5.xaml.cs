@@ -11,9 +11,7 @@ using ZenveRex.Actions;
 using TELTAVIO.Data;
 using SK.UserMessage;
 using System.Data;
-using TELTAVIO.Devices.Entities;
 using Microsoft.Win32;
-using PELBEZA.ProgressInterface;
 using SK.Controls.TextBox.DNF4;
 using System.Text;
 using System.Printing;
@@ -1111,6 +1109,7 @@ namespace ZenveRex
         /// <summary>
         /// True while LookUser has locked the controls. It can only be set within this class.
         /// </summary>
+        private bool pIsUserLokked = false;
         protected bool IsUserLokked
         {
             get { return pIsUserLokked; }

@@ -9,7 +9,6 @@ using System.Diagnostics;
 using TLM;
 using TELTAVIO.Gui;
 using TELTAVIO.Devices;
-using ZenveRex.Windows;
 using SK.UserMessage;
 
 namespace ZenveRex
@@ -767,7 +766,7 @@ namespace ZenveRex
                 // The UInt32 interval is promoted to UInt64 in the product. With 2000 ms and 50
                 // points, the stop time is 100000 ms, or 100 s, after the start.
                 DateTime stopTime = startTime.AddMilliseconds(interval * measurePoints);
-                measureIndex = DataAdapter.InsertRecord(chanelIndex, measureName, startTime, stopTime, interval, (byte)6);
+                measureIndex = DataAdapter.InsertRecord(chanelIndex, measureName, startTime, stopTime, interval, (byte)6, null);
 
                 for (UInt64 index = 0; index < measurePoints; index++)
                 {

@@ -13,7 +13,6 @@ using System.Windows.Controls.Primitives;
 using System.Diagnostics;
 using SK.UserMessage;
 using TELTAVIO.Gui;
-using SK.Global_Settings;
 using DataHandler=ZenveRex.NormTests.W400_2.W400_2Test;
 using System.Windows.Markup;
 using ZenveRex;
@@ -778,6 +777,7 @@ namespace ZenveRex
         }
         #endregion
 
+        private NormTests.W400_2.W400_2Test dh = null;
         public NormTests.W400_2.W400_2Test ActualW400_2Test
         {
             get { return dh; }

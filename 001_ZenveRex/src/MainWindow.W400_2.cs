@@ -9,12 +9,8 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 
 using TELTAVIO.Gui;
-using TELTAVIO.Gui.Utils;
-using TELTAVIO.Gui.Pages;
-using TELTAVIO.Gui.Dialogs;
 using TELTAVIO.Gui.Properties;
 using TELTAVIO.Data;
-using TELTAVIO.Data.DataSets;
 using SK.UserMessage;
 
 using ZenveRex.NormTests;

@@ -8,16 +8,10 @@ using Microsoft.Win32;
 using TELTAVIO.Data;
 using TELTAVIO.Devices;
 using TELTAVIO.Gui;
-using TELTAVIO.Gui.Com;
-using TELTAVIO.Gui.DataArgs;
-using TELTAVIO.Gui.VisaUserHandling;
-using TELTAVIO.Languages;
 
-using SK.Controls.ProgressDialog;
 using SK.Controls.TextBox;
 using SK.UserMessage;
 
-using SK.Utils;
 using TELTAVIO.Data.NMEA;
 using System.Diagnostics;
 namespace ZenveRex
@@ -150,7 +144,7 @@ namespace ZenveRex
                     devType = (string)loggerInfoRow["DeviceType"];
                     // The device type is compared without regard to case. Only hydrant loggers get
                     // the hydrant report and GPS entries.
-                    isHydDatLogger = (string.Compare(devType, TELTAVIODevicesConstants.DEVICETYPE_HYDATLOG_STR, true) == 0);
+                    isHydDatLogger = (string.Compare(devType, HyDatLog.DeviceTypeName, true) == 0);
                 }
 
                 this.MenuItem_ShowRecordChart.IsEnabled = (DataGrid_Records.SelectedItems.Count > 0);
@@ -864,7 +858,7 @@ namespace ZenveRex
                 {
                     // Marks the stop reason as invalid so the window does not show a stale or zero
                     // value as if it were real.
-                    recordStopInfo = (byte)RecordStopInfo.InvalidInfo;
+                    recordStopInfo = HyDatlogConst.RecordStopInfo.InvalidInfo;
                     System.Diagnostics.Debug.WriteLine(String.Format("{0}", loadDataExc));
                 }
 

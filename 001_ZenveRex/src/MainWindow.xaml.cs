@@ -8,7 +8,6 @@ using System.Data;
 using System.Printing;
 using System.Windows.Threading;
 
-using SK.Utilities;
 using SK.Controls;
 using SK.UserMessage;
 using PELBEZA.ColorPicker;
@@ -24,7 +23,6 @@ using ZenveRex.NormTests.W400_2;
 
 
 
-using SK_ChartDraging;
 
 using System.Windows.Markup;
 
@@ -33,12 +31,8 @@ using System.Windows.Markup;
 using ZenveRex.Actions;
 
 using SK.Controls.TextBox.DNF4;
-using SK.Printing;
-using SK.ObjectFormater.KeyValuePair;
 
-using ZenveRex.Data;
 
-using TELTAVIO.Gui.Chart.OxyPlot.Series;
 using TELTAVIO.Gui.Chart;
 
 using TELTAVIO.Gui;

@@ -158,28 +158,28 @@ namespace ZenveRex
                     ComboBox_PreasureDecimalPlaces.SelectedIndex = optionData.Settings.PreasureDecimalPlaces;
                     ComboBox_FlowDecimalPlaces.SelectedIndex = optionData.Settings.FlowDecimalPlaces;
 
-                    // Combo index order must match the XAML items: 0 bar, 1 Pa. An unknown unit
+                    // Combo index order must match the XAML items: 0 bar, 1 mbar. An unknown unit
                     // leaves the previous selection untouched.
                     switch (optionData.Settings.PreasureUnit)
                     {
                         case TELTAVIO.Gui.PreasureUnit.Bar:
                             ComboBox_PreasureUnit.SelectedIndex = 0;
                             break;
-                        case TELTAVIO.Gui.PreasureUnit.Pascal:
+                        case TELTAVIO.Gui.PreasureUnit.MilliBar:
                             ComboBox_PreasureUnit.SelectedIndex = 1;
                             break;
                     }
 
-                    // Combo index order must match the XAML items: 0 l/min, 1 ml/s, 2 ml/min.
+                    // Combo index order must match the XAML items: 0 l/min, 1 l/s, 2 m³/h.
                     switch (optionData.Settings.FlowUnit)
                     { 
-                        case TELTAVIO.Gui.FlowUnit.L_min:
+                        case TELTAVIO.Gui.FlowUnit.LiterPerMinute:
                             ComboBox_FlowUnit.SelectedIndex = 0;
                             break;
-                        case TELTAVIO.Gui.FlowUnit.mL_s:
+                        case TELTAVIO.Gui.FlowUnit.LiterPerSecond:
                             ComboBox_FlowUnit.SelectedIndex = 1;
                             break;
-                        case TELTAVIO.Gui.FlowUnit.mL_min:
+                        case TELTAVIO.Gui.FlowUnit.CubicMeterPerHour:
                             ComboBox_FlowUnit.SelectedIndex = 2;
                             break;
                     }
@@ -259,7 +259,7 @@ namespace ZenveRex
                     optionData.Settings.PreasureUnit = TELTAVIO.Gui.PreasureUnit.Bar;
                     break;
                 case 1:
-                    optionData.Settings.PreasureUnit = TELTAVIO.Gui.PreasureUnit.Pascal;
+                    optionData.Settings.PreasureUnit = TELTAVIO.Gui.PreasureUnit.MilliBar;
                     break;
             }
 
@@ -273,13 +273,13 @@ namespace ZenveRex
             switch (ComboBox_FlowUnit.SelectedIndex)
             {
                 case 0:
-                    optionData.Settings.FlowUnit = TELTAVIO.Gui.FlowUnit.L_min;
+                    optionData.Settings.FlowUnit = TELTAVIO.Gui.FlowUnit.LiterPerMinute;
                     break;
                 case 1:
-                    optionData.Settings.FlowUnit = TELTAVIO.Gui.FlowUnit.mL_s;
+                    optionData.Settings.FlowUnit = TELTAVIO.Gui.FlowUnit.LiterPerSecond;
                     break;
                 case 2:
-                    optionData.Settings.FlowUnit = TELTAVIO.Gui.FlowUnit.mL_min;
+                    optionData.Settings.FlowUnit = TELTAVIO.Gui.FlowUnit.CubicMeterPerHour;
                     break;
             }
 

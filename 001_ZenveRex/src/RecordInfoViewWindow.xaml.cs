@@ -5,8 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PELBEZA.ProgressInterface;
 using TELTAVIO.Devices;
-using TELTAVIO.Gui.Resources;
-using TELTAVIO.Devices.Communication;
 using TELTAVIO.Data;
 using System.Security;
 using System.Data;

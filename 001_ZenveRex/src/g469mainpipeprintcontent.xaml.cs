@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using TELTAVIO.Gui;
-using ZenveRex.NormTests.G310;
 using ZenveRex.NormTests.G469;
 
 namespace ZenveRex

@@ -399,6 +399,7 @@ namespace TELTAVIO.Devices
             public const byte StopByOffKey = 2;//按OFF键中止记录
             public const byte StopByMemoryFull = 3;//存储满结束
             public const byte StopByBatteryEmpty = 4;//电池没电结束：3.03
+            public const byte InvalidInfo = 0xFF;
         }
         #endregion
 

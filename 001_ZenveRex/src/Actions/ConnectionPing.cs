@@ -4,7 +4,6 @@ using System.Diagnostics;
 
 using SK.UserMessage;
 
-using TELTAVIO.Sequencer;
 using TELTAVIO.Devices;
 using TELTAVIO.Data;
 

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Diagnostics;
 using TELTAVIO.Devices;
 using TELTAVIO.Data;
-using TELTAVIO.Data.Schnittstellen;
 
 namespace ZenveRex.Actions
 {

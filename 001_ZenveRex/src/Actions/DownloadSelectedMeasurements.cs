@@ -9,7 +9,6 @@ using TELTAVIO.Data.V3;
 using TELTAVIO.Data.NMEA;
 using ZenveRex.ProgressStates;
 using System.Linq;
-using PELBEZA.ProgressInterface;
 using SK.UserMessage;
 
 namespace ZenveRex.Actions

@@ -7,8 +7,6 @@ using System.Data;
 
 using TELTAVIO.Data;
 using TELTAVIO.Data.V3;
-using TELTAVIO.Data.V3.PreDatLog;
-using TELTAVIO.Data.V3.HyDatLog;
 using System.IO;
 
 namespace ZenveRex.Actions

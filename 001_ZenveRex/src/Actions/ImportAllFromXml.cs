@@ -11,7 +11,6 @@ using System.IO;
 using TELTAVIO.Data.V3;
 using TELTAVIO.Data.V3.Core;
 using TELTAVIO.Gui;
-using TELTAVIO.Gui.Dialogs;
 using TELTAVIO.Devices;
 using ZenveRex.ProgressStates;
 

@@ -72,12 +72,6 @@ namespace ZenveRex.Actions
         #endregion
 
         /// <summary>
-        /// Behandelt das MeasurementReaded-Ereignis
-        /// </summary>
-        /// <param name="sender">Das Objekt, dass das Ereignis gesendet hat.</param>
-        /// <param name="e">Argumente für das Ereignis.</param>
-        public delegate void MeasurementEventHandler(object sender, MeasurementEventArgs e);
-        /// <summary>
         /// Backing delegate for MeasurementReaded; the explicit add/remove accessors only forward
         /// to it, so subscribers are stored here and raised from OnMeasurementReaded.
         /// </summary>
@@ -282,8 +276,8 @@ namespace ZenveRex.Actions
                         try
                         {
                             // Fills at most the 5 slots of ReceivePacket and reports the count in
-                            // GotMeas; if it throws, GotMeas keeps its previous value.
-                            PDL.ReadMeasurementsAtRecording(MeasureInputs, CurrentRecordID, IndexCount, ReceivePacket, ref GotMeas);
+                            // GotMeas; if it throws, GotMeas is 0 and nothing is delivered.
+                            PDL.ReadMeasurementsAtRecording(MeasureInputs, CurrentRecordID, IndexCount, ReceivePacket, out GotMeas);
                         }
                         catch (System.Exception exc)
                         {

@@ -1,7 +1,5 @@
 using System;
 using System.Diagnostics;
-using ZenveRex.Gui;
-using TELTAVIO.Gui.Helper;
 using TELTAVIO.Devices;
 using System.Threading;
 using TELTAVIO.Data;

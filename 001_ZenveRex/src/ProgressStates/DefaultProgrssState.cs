@@ -41,7 +41,7 @@ namespace ZenveRex.ProgressStates
         /// Initialisiert die Fortschrittsschritte.
         /// </summary>
         /// <param name="steps"></param>
-        public void Init(KeyValuePair<string, double>[] steps)
+        public void Init(params KeyValuePair<string, double>[] steps)
         {
             // A null steps array throws NullReferenceException; an empty one leaves zero steps.
             pProgressStepItems = new ProcessStep[steps.Length];
