@@ -18,7 +18,8 @@ namespace LOGControl.Tests
         static readonly string Bin = AppContext.BaseDirectory;   // tests/bin/<configuration>/net10.0/
         public static readonly string TestsDir = Path.GetFullPath(Path.Combine(Bin, "..", "..", ".."));
         readonly string dir = Path.Combine(Path.GetTempPath(), "logline-" + Guid.NewGuid().ToString("N"));
-        readonly Process socat, standIn;
+        readonly Process socat;
+        Process standIn;
         public readonly string Port;
         public DataLoggerDevice Device;
 
@@ -63,6 +64,13 @@ namespace LOGControl.Tests
             Device = device;
             device.Open();
             return device;
+        }
+
+        /// <summary>Stops the stand-in only: the line stays, nobody answers on it any more.</summary>
+        public void StopStandIn()
+        {
+            Stop(standIn);
+            standIn = null;
         }
 
         public void Dispose()

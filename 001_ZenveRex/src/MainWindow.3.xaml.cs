@@ -849,12 +849,12 @@ namespace ZenveRex
         if (action_DownloadOptions == null)
         {
           action_DownloadOptions = new ZenveRex.Actions.DownloadOptions();
-          // The device is bound only when the action is first created.
-          action_DownloadOptions.DataLogger = DataLoggerDevice;
           action_DownloadOptions.BeginProcessing += new EventHandler(action_DownloadOptions_BeginProcessing);
           action_DownloadOptions.EndProcessing += new EventHandler(action_DownloadOptions_EndProcessing);
           action_DownloadOptions.Processing += new TELTAVIO.Devices.ProcessStateEventHandler(action_DownloadOptions_Processing);
         }
+        // The current device is handed over each time, as to the other actions.
+        action_DownloadOptions.DataLogger = DataLoggerDevice;
         action_DownloadOptions.Start();
         #endregion
       }
@@ -878,11 +878,11 @@ namespace ZenveRex
         if (action_UploadOptions == null)
         {
           action_UploadOptions = new ZenveRex.Actions.UploadOptions();
-          action_UploadOptions.DataLogger = DataLoggerDevice;
           action_UploadOptions.BeginProcessing += new EventHandler(action_UploadOptions_BeginProcessing);
           action_UploadOptions.EndProcessing += new EventHandler(action_UploadOptions_EndProcessing);
           action_UploadOptions.Processing += new TELTAVIO.Devices.ProcessStateEventHandler(action_UploadOptions_Processing);
         }
+        action_UploadOptions.DataLogger = DataLoggerDevice;
 
         // Werte wählen
         action_UploadOptions.OptionValues.Clear();

@@ -784,9 +784,8 @@ namespace ZenveRex
                     Action_ConnectionPing_Unlock();
                     this.EndProgressState(string.Empty);
 
-                    // This checks action_DownloadOptions, not the upload action, to decide whether
-                    // to report an error.
-                    if (!action_DownloadOptions.IsSuccess)
+                    // The upload's own result decides whether to report an error.
+                    if (!action_UploadOptions.IsSuccess)
                     {
                         UserMessages.ShowSystemError(MainLanguageManager["Error_Msg_Save_Customer_Properties"]);
                     }

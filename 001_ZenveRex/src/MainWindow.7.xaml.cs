@@ -401,9 +401,8 @@ namespace ZenveRex
                 }
 
                 ActualG469Test.Chart = page.MainChart;
-                // Add throws when this record already has a buffered test; the catch then returns
-                // before the page Tag is set.
-                BufferedG469Test.Add(recordID.Value, ActualG469Test);
+                // A test opened again for the same record replaces the buffered one.
+                BufferedG469Test[recordID.Value] = ActualG469Test;
 
                 page.Tag = ActualG469Test;
             }

@@ -462,9 +462,6 @@ namespace ZenveRex
                 {
                     throw new UserException(MainLanguageManager["Error_Msg_NoPreassureForW400Test"]);
                 }
-                if(!string.IsNullOrEmpty(this.ProgramOptions.Settings.DefaultLogoPath))
-                    G469LogoPath = new Uri(this.ProgramOptions.Settings.DefaultLogoPath);
-
                 NumericTextBox_W400LogoWidth.Value = this.ProgramOptions.Settings.DefaultlogoSize.Width;
                 NumericTextBox_W400LogoHeight.Value = this.ProgramOptions.Settings.DefaultlogoSize.Height;
 
@@ -491,6 +488,9 @@ namespace ZenveRex
             try
             {
                 Initialize_W400();
+                // Without a stored W400-2 logo the test starts with the default logo.
+                if (ActualW400_2Test.LogoUri == null && !string.IsNullOrEmpty(this.ProgramOptions.Settings.DefaultLogoPath))
+                    ActualW400_2Test.LogoUri = new Uri(this.ProgramOptions.Settings.DefaultLogoPath);
 
                 // The chart and the record ID are attached only after Initialize_W400, because
                 // that call replaces ActualW400_2Test with a new instance.
@@ -498,7 +498,7 @@ namespace ZenveRex
                 ActualW400_2Test.RecordID = recordID;
 
                 // Add actual Test
-                BufferedW400Test.Add((ulong)recordID, ActualW400_2Test); 
+                BufferedW400Test[(ulong)recordID] = ActualW400_2Test;
                 
                 // The tag links the chart page back to its test, so code holding only the page can
                 // reach the test.

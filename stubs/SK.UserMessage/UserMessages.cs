@@ -1,11 +1,14 @@
 // Stand-in for the outside library SK.UserMessage, written from its callers in 001_ZenveRex and
 // 004_TELTAVIOGui: WPF message boxes for information, questions, input and system errors, and an
-// error log file that keeps only the last MaximumLogs entries.
+// error log file that keeps only the last MaximumLogs entries. Built without WPF (net10.0, for the
+// tests) a message only goes to the debug output and a question is answered No.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+#if WINDOWS
 using System.Windows;
+#endif
 
 namespace SK.UserMessage
 {
@@ -17,6 +20,8 @@ namespace SK.UserMessage
 
     public static class UserMessages
     {
+        private enum Kind { Info, Question, InputError, SystemError }
+
         // Every log entry starts with a line that begins with this mark.
         private const string EntryMark = "#### ";
         private static readonly object logLock = new object();
@@ -35,18 +40,17 @@ namespace SK.UserMessage
 
         public static void ShowInfo(string caption, string message)
         {
-            Show(message, caption, MessageBoxButton.OK, MessageBoxImage.Information);
+            Show(message, caption, Kind.Info);
         }
 
         public static UserMessageResult ShowQuestion(string message)
         {
-            MessageBoxResult result = Show(message, "Frage", MessageBoxButton.YesNo, MessageBoxImage.Question);
-            return result == MessageBoxResult.Yes ? UserMessageResult.Yes : UserMessageResult.No;
+            return Show(message, "Frage", Kind.Question) ? UserMessageResult.Yes : UserMessageResult.No;
         }
 
         public static void ShowInputError(string message)
         {
-            Show(message, "Eingabefehler", MessageBoxButton.OK, MessageBoxImage.Warning);
+            Show(message, "Eingabefehler", Kind.InputError);
         }
 
         public static void ShowInputError(string message, Exception ex)
@@ -69,7 +73,7 @@ namespace SK.UserMessage
             if (WriteSystemErrorsToErrorLog)
                 ErrorLog("SystemError", message, ex);
             Show(ex == null || ex.Message == message ? message : message + Environment.NewLine + Environment.NewLine + ex.Message,
-                "Systemfehler", MessageBoxButton.OK, MessageBoxImage.Error);
+                "Systemfehler", Kind.SystemError);
         }
 
         public static void ShowSystemError(string message, string details)
@@ -77,7 +81,7 @@ namespace SK.UserMessage
             string text = string.IsNullOrEmpty(details) ? message : message + Environment.NewLine + Environment.NewLine + details;
             if (WriteSystemErrorsToErrorLog)
                 ErrorLog("SystemError", text);
-            Show(text, "Systemfehler", MessageBoxButton.OK, MessageBoxImage.Error);
+            Show(text, "Systemfehler", Kind.SystemError);
         }
 
         /// <summary>
@@ -120,11 +124,19 @@ namespace SK.UserMessage
             }
         }
 
-        private static MessageBoxResult Show(string message, string caption, MessageBoxButton button, MessageBoxImage image)
+        /// <summary>Shows the message; true when a question was answered Yes.</summary>
+        private static bool Show(string message, string caption, Kind kind)
         {
+#if WINDOWS
+            MessageBoxImage image = kind == Kind.Question ? MessageBoxImage.Question : kind == Kind.InputError ? MessageBoxImage.Warning
+                : kind == Kind.SystemError ? MessageBoxImage.Error : MessageBoxImage.Information;
             // WPF offers no topmost flag of its own; a box on the default desktop is shown above all windows.
-            return MessageBox.Show(message, caption, button, image, MessageBoxResult.None,
-                ShowWindowTopmost ? MessageBoxOptions.DefaultDesktopOnly : MessageBoxOptions.None);
+            return MessageBox.Show(message, caption, kind == Kind.Question ? MessageBoxButton.YesNo : MessageBoxButton.OK, image, MessageBoxResult.None,
+                ShowWindowTopmost ? MessageBoxOptions.DefaultDesktopOnly : MessageBoxOptions.None) == MessageBoxResult.Yes;
+#else
+            System.Diagnostics.Debug.WriteLine(caption + ": " + message);
+            return false;
+#endif
         }
     }
 }

@@ -439,9 +439,9 @@ namespace ZenveRex.Actions
                 {
                     try
                     {
-                        // Lighting time is stored as a decimal and written unscaled; values
-                        // outside 0 to 255 throw and use up the retries.
-                        byte lightingTime = Convert.ToByte((decimal)durationAction.OptionValues[Key_LightingTime]);
+                        // Lighting time comes as a number (the form hands a double?) and is written
+                        // unscaled; values outside 0 to 255 throw and use up the retries.
+                        byte lightingTime = Convert.ToByte(durationAction.OptionValues[Key_LightingTime]);
                         logger.WriteLightingTime(lightingTime);
                         isSuccess = true;
                     }
