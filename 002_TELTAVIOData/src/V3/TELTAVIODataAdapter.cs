@@ -1095,6 +1095,7 @@ namespace TELTAVIO.Data.V3
             RecordRow record;
 
             record = RecordTable.SelectOneRecord(id);
+            if (record == null) return null;
             using (DataTable dt = new DataTable())
             {
                 InitRecordColums(dt);
@@ -2230,10 +2231,10 @@ namespace TELTAVIO.Data.V3
             GPGGAData startPos, stopPos;
             UInt16? startDPGSRef, stopDPGSRef;
 
-            // DGPSRef is left null when the UTC time column is DBNull. All other start fields are
+            // DGPSRef is left null when its own column is DBNull. All other start fields are
             // unboxed directly below, so each must hold a value of exactly the cast type; a DBNull
             // there throws InvalidCastException.
-            if (row[ColumnName_HyDatLogGPS_Start_UTCTime] is DBNull)
+            if (row[ColumnName_HyDatLogGPS_Start_DGPSRef] is DBNull)
             {
                 startDPGSRef = null;
             }
@@ -2256,7 +2257,7 @@ namespace TELTAVIO.Data.V3
                     (float)row[ColumnName_HyDatLogGPS_Start_Age],
                     startDPGSRef);
             // The same rule applies to the stop position.
-            if (row[ColumnName_HyDatLogGPS_Stop_UTCTime] is DBNull)
+            if (row[ColumnName_HyDatLogGPS_Stop_DGPSRef] is DBNull)
             {
                 stopDPGSRef = null;
             }
@@ -2323,7 +2324,7 @@ namespace TELTAVIO.Data.V3
                 item[ColumnName_HyDatLogGPS_Start_GeoidalSeparation] = row.StartPosition.GeoidalSeparation;
                 item[ColumnName_HyDatLogGPS_Start_GeoidalSeparationUnit] = row.StartPosition.GeoidalSeparationUnit;
                 item[ColumnName_HyDatLogGPS_Start_Age] = row.StartPosition.Age;
-                item[ColumnName_HyDatLogGPS_Start_DGPSRef] = row.StartPosition.DGPSRef;
+                item[ColumnName_HyDatLogGPS_Start_DGPSRef] = (object)row.StartPosition.DGPSRef ?? DBNull.Value;
 
                 item[ColumnName_HyDatLogGPS_Stop_UTCTime] = row.StopPosition.UTCTimeData;
                 item[ColumnName_HyDatLogGPS_Stop_Latitude] = row.StopPosition.Latitude;
@@ -2348,7 +2349,7 @@ namespace TELTAVIO.Data.V3
                 item[ColumnName_HyDatLogGPS_Stop_GeoidalSeparation] = row.StopPosition.GeoidalSeparation;
                 item[ColumnName_HyDatLogGPS_Stop_GeoidalSeparationUnit] = row.StopPosition.GeoidalSeparationUnit;
                 item[ColumnName_HyDatLogGPS_Stop_Age] = row.StopPosition.Age;
-                item[ColumnName_HyDatLogGPS_Stop_DGPSRef] = row.StopPosition.DGPSRef;
+                item[ColumnName_HyDatLogGPS_Stop_DGPSRef] = (object)row.StopPosition.DGPSRef ?? DBNull.Value;
 
                 dt.Rows.Add(item);
 
@@ -2396,7 +2397,7 @@ namespace TELTAVIO.Data.V3
                 item[ColumnName_HyDatLogGPS_Start_GeoidalSeparation] = row.StartPosition.GeoidalSeparation;
                 item[ColumnName_HyDatLogGPS_Start_GeoidalSeparationUnit] = row.StartPosition.GeoidalSeparationUnit;
                 item[ColumnName_HyDatLogGPS_Start_Age] = row.StartPosition.Age;
-                item[ColumnName_HyDatLogGPS_Start_DGPSRef] = row.StartPosition.DGPSRef;
+                item[ColumnName_HyDatLogGPS_Start_DGPSRef] = (object)row.StartPosition.DGPSRef ?? DBNull.Value;
 
                 item[ColumnName_HyDatLogGPS_Stop_UTCTime] = row.StopPosition.UTCTimeData;
                 item[ColumnName_HyDatLogGPS_Stop_Latitude] = row.StopPosition.Latitude;
@@ -2421,7 +2422,7 @@ namespace TELTAVIO.Data.V3
                 item[ColumnName_HyDatLogGPS_Stop_GeoidalSeparation] = row.StopPosition.GeoidalSeparation;
                 item[ColumnName_HyDatLogGPS_Stop_GeoidalSeparationUnit] = row.StopPosition.GeoidalSeparationUnit;
                 item[ColumnName_HyDatLogGPS_Stop_Age] = row.StopPosition.Age;
-                item[ColumnName_HyDatLogGPS_Stop_DGPSRef] = row.StopPosition.DGPSRef;
+                item[ColumnName_HyDatLogGPS_Stop_DGPSRef] = (object)row.StopPosition.DGPSRef ?? DBNull.Value;
 
                 dt.Rows.Add(item);
 
@@ -2883,9 +2884,15 @@ namespace TELTAVIO.Data.V3
             CheckRestorePointCount();
             File.Delete(path);
 
+            // The index files no longer match the restored files. Without them, Open rebuilds both
+            // indexes, and the restore waits for that rebuild before it returns.
+            File.Delete(PreDatLogMesurementTable.IndexTable.Source);
+            File.Delete(HyDatLogV2MesurementTable.IndexTable.Source);
             // Close and Open reload the tables so that they read the restored files.
             Close();
             Open();
+            Thread rebuild = thread_CreateIndex;
+            if (rebuild != null) rebuild.Join();
         }
 
         public string[] GetSecurityPoints()
@@ -2990,8 +2997,8 @@ namespace TELTAVIO.Data.V3
         /// </summary>
         public void ResetDatabase()
         {
-            // Only the logger info, record and PDL measurement files are deleted here, plus the V1
-            // file if it is open. Open then initializes the tables again.
+            // Every table file is deleted here, plus the V1 file if it is open, and each index file
+            // is created again empty. Open then initializes the tables again and needs no rebuild.
             if (File.Exists(DataLoggerInfoTable.Source))
             {
                 File.Delete(DataLoggerInfoTable.Source);
@@ -3008,6 +3015,10 @@ namespace TELTAVIO.Data.V3
             {
                 File.Delete(HyDatLogMesurementTable.Source);
             }
+            foreach (string file in new string[] { HyDatLogV2MesurementTable.Source, GPSTable.Source, RecordInfoTable.Source, HydrantReportTable.Source, PreDatLogMesurementTable.IndexTable.Source, HyDatLogV2MesurementTable.IndexTable.Source })
+                File.Delete(file);
+            PreDatLogMesurementTable.IndexTable.Initialize();
+            HyDatLogV2MesurementTable.IndexTable.Initialize();
             Close();
             Open();
             Debug.WriteLine("Die Datenbank wurde zurückgesetzt.");

@@ -472,7 +472,7 @@ namespace TELTAVIO.Data.V3.Core
     public void Insert(IEnumerable<DataLoggerInfoRow> rows, int row_count)
     {
 
-      // Takes at most row_count items from rows, numbering them with consecutive IDs. A null
+      // Takes at most row_count items from rows, keeping their IDs. A null
       // sequence or a zero count leaves the file untouched.
       if ((rows == null) || (row_count == 0))
       {
@@ -503,9 +503,6 @@ namespace TELTAVIO.Data.V3.Core
           {
             break;
           }
-
-          row.ID = h.NextPrimaryKey;
-          h.NextPrimaryKey++;
 
           row.Write(new BinaryWriter(fs));
 
@@ -610,6 +607,9 @@ namespace TELTAVIO.Data.V3.Core
         File.Delete(t.Source);
       }
       t.Initialize();
+      TableHeader next = t.ReadHeader();
+      next.NextPrimaryKey = this.ReadHeader().NextPrimaryKey;
+      t.WriteHeader(next);
       // The progress maximum is the raw row count including deleted rows, while each step adds
       // only live rows. The final top-up below closes the gap.
       ulong c = this.SelectRawDataRowCount();
@@ -621,7 +621,7 @@ namespace TELTAVIO.Data.V3.Core
       do
       {
         rl = this.SelectRaw(maximumCount, pos);
-        // Insert gives new IDs starting at 0, so IDs can change after compaction.
+        // Insert keeps the IDs, and the key counter was taken over above.
         t.Insert(rl.Cast<DataLoggerInfoRow>(), rl.Count);
         if (ProgressState != null) {
           ProgressState.ActualProgressStep.AddStep(Convert.ToDouble(rl.Count));

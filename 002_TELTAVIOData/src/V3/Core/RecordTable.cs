@@ -747,10 +747,7 @@ namespace TELTAVIO.Data.V3.Core
                     {
                         break;
                     }
-                    // Any ID the caller set is overwritten; IDs come only from the header counter
-                    // and rise by one per row.
-                    row.ID = header.NextPrimaryKey;
-                    header.NextPrimaryKey++;
+                    // The ID the row brings is kept, so rows of other tables still refer to it.
 
                     row.Write(new BinaryWriter(dest));
 
@@ -861,9 +858,9 @@ namespace TELTAVIO.Data.V3.Core
 
         /// <summary>
         /// Copies every record that is not marked deleted into a fresh file beside the source, then
-        /// swaps the files and keeps the old one as ".bak". The batch Insert gives each copied
-        /// record a new ID from the new table's key counter, which starts at 0, so records are
-        /// renumbered in file order. The source must not be written to while this runs.
+        /// swaps the files and keeps the old one as ".bak". The copied records keep their IDs and
+        /// the new table keeps the key counter, so no ID is handed out twice. The source must not
+        /// be written to while this runs.
         /// </summary>
         public void DataReorganization(IProgressState ProgressState)
         {
@@ -885,6 +882,9 @@ namespace TELTAVIO.Data.V3.Core
                 File.Delete(table.Source);
             }
             table.Initialize();
+            TableHeader next = table.ReadHeader();
+            next.NextPrimaryKey = ReadHeader().NextPrimaryKey;
+            table.WriteHeader(next);
 
             ulong max_rows = SelectRawDataRowCount();
 
