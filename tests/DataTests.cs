@@ -239,6 +239,17 @@ namespace LOGControl.Tests
         }
 
         [Fact]
+        public void RestoreOfExactlyOneFullBatchEnds()
+        {
+            // The index rebuild reads the measurements in batches of 10000; a last full batch must end it.
+            ulong r = Pdl(Logger("111111", "PDL"), "voll", T0, 10000, 0f);
+            db.CreateSecurityPoint();
+            System.Threading.Tasks.Task restore = System.Threading.Tasks.Task.Run(() => db.RestoreSecurityPoint(db.GetSecurityPoints()[0]));
+            Assert.True(restore.Wait(TimeSpan.FromSeconds(60)), "the index rebuild does not end");
+            Assert.Equal(10000UL, db.GetPreMeasureCount(r));
+        }
+
+        [Fact]
         public void SecurityPointCountTrimsTheOldest()
         {
             Pdl(Logger("111111", "PDL"), "eins", T0, 1, 1f);

@@ -136,9 +136,9 @@ namespace TELTAVIO.Data.V3.Core
         long position = 0;
         if (currentPosition != null)
         {
-          // A position at or past the header count is reset to the start, so a stale cursor starts
-          // over instead of reading beyond the rows.
-          if (currentPosition.TotalIndex >= Convert.ToInt64(h.Count))
+          // A position past the header count is reset to the start, so a stale cursor starts
+          // over instead of reading beyond the rows; at the end it reads nothing.
+          if (currentPosition.TotalIndex > Convert.ToInt64(h.Count))
           {
             currentPosition.Reset();
           }

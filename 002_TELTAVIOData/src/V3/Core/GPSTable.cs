@@ -161,7 +161,7 @@ namespace TELTAVIO.Data.V3.Core
                 long startPos = 0;
                 if (currentPosition != null)
                 {
-                    if (currentPosition.TotalIndex >= (long)h.Count)
+                    if (currentPosition.TotalIndex > (long)h.Count)
                     {
                         // Die aktuelle Position ist größer als die Anzahl der Datagrammsätze.
                         currentPosition.Reset();

@@ -125,7 +125,7 @@ namespace TELTAVIO.Data.V3.Core
                 long StartPosition = 0;
                 if (currentPosition != null)
                 {
-                    if (currentPosition.TotalIndex >= Convert.ToInt64(header.Count))
+                    if (currentPosition.TotalIndex > Convert.ToInt64(header.Count))
                         currentPosition.Reset();
 
                     StartPosition = currentPosition.TotalIndex;

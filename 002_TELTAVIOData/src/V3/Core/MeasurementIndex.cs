@@ -240,9 +240,9 @@ namespace TELTAVIO.Data.V3.Core
                 long baseRowIndex = 0;
                 if (currentPosition != null)
                 {
-                    // A position at or past the end wraps back to the start, so repeated paging
-                    // cycles through the table.
-                    if (currentPosition.TotalIndex >= Convert.ToInt64(h.Count))
+                    // A position past the end starts over; at the end nothing is read, so a paging
+                    // loop ends.
+                    if (currentPosition.TotalIndex > Convert.ToInt64(h.Count))
                     {
                         currentPosition.Reset();
                     }

@@ -302,8 +302,8 @@ namespace TELTAVIO.Data.V3.Core
 				long p = 0;
 				if (currentPosition != null)
 				{
-					// A position at or beyond Count starts over at the first row.
-					if (currentPosition.TotalIndex >= Convert.ToInt64(header.Count))
+					// A position beyond Count starts over at the first row.
+					if (currentPosition.TotalIndex > Convert.ToInt64(header.Count))
 						currentPosition.Reset();
 
 					p = currentPosition.TotalIndex;

@@ -171,9 +171,9 @@ namespace TELTAVIO.Data.V3.Core
 
                 if (currentPosition != null)
                 {
-                    // A position at or past Count is reset to the first slot, so repeated calls
-                    // wrap around instead of returning nothing.
-                    if (currentPosition.TotalIndex >= Convert.ToInt64(header.Count))
+                    // A position past Count is reset to the first slot; at Count nothing is read,
+                    // so a paging loop ends.
+                    if (currentPosition.TotalIndex > Convert.ToInt64(header.Count))
                     {
                         currentPosition.Reset();
                     }
@@ -249,7 +249,7 @@ namespace TELTAVIO.Data.V3.Core
 
                 if (currentPosition != null)
                 {
-                    if (currentPosition.TotalIndex >= Convert.ToInt64(header.Count))
+                    if (currentPosition.TotalIndex > Convert.ToInt64(header.Count))
                     {
                         currentPosition.Reset();
                     }

@@ -175,7 +175,7 @@ namespace TELTAVIO.Data.V3.Core
                 {
                     // Once the position has passed the stored row count, reading starts over from
                     // row 0.
-                    if (currentPosition.TotalIndex >= Convert.ToInt64(Header.Count))
+                    if (currentPosition.TotalIndex > Convert.ToInt64(Header.Count))
                         currentPosition.Reset();
                     start = currentPosition.TotalIndex;
                 }

@@ -161,9 +161,9 @@ namespace TELTAVIO.Data.V3.Core
                 long position = 0;
                 if (currentPosition != null)
                 {
-                    // A saved position at or beyond the current header count starts the scan again
+                    // A saved position beyond the current header count starts the scan again
                     // from the first record. This also happens after the table has been compacted.
-                    if (currentPosition.TotalIndex >= Convert.ToInt64(header.Count))
+                    if (currentPosition.TotalIndex > Convert.ToInt64(header.Count))
                     {
                         currentPosition.Reset();            // Antidote bei Fehlern
                     }
@@ -230,7 +230,7 @@ namespace TELTAVIO.Data.V3.Core
                 long datacount = Convert.ToInt64(header.Count);
                 if (currentPosition != null)
                 {
-                    if (currentPosition.TotalIndex >= datacount)
+                    if (currentPosition.TotalIndex > datacount)
                     {
                         currentPosition.Reset();            // Antidote bei Fehlern
                     }
