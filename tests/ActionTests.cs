@@ -171,7 +171,14 @@ namespace LOGControl.Tests
         public void DownloadMeasurementsOfPdl()
         {
             Connect<PreDatLog>("pdl.txt");
-            AssertStored(Download().StoredRecordIDs, StoredRecord.Read("pdl.txt"));
+            DownloadMeasurements download = Download();
+            AssertStored(download.StoredRecordIDs, StoredRecord.Read("pdl.txt"));
+
+            // started again, as MainWindow keeps its action, with the logger silent: nothing of the run before
+            line.StopStandIn();
+            Run(download);
+            Assert.False(download.IsSuccess);
+            Assert.Empty(download.StoredRecordIDs);
         }
 
         [Fact]
@@ -194,7 +201,8 @@ namespace LOGControl.Tests
         {
             Connect<PreDatLog>("pdl.txt");
             List<StoredRecord> expected = StoredRecord.Read("pdl.txt");
-            DataTable preview = RecordInfo().RecordsTable;
+            DownloadRecordInfo records = RecordInfo();
+            DataTable preview = records.RecordsTable;
 
             DownloadSelectedMeasurements download = new DownloadSelectedMeasurements();
             download.DataLogger = logger;
@@ -208,6 +216,15 @@ namespace LOGControl.Tests
             DataTable stored = new DataTable();
             adapter.FillRecords(stored, adapter.GetDataLoggerID("004711", "PDL").Value, new DateTime(2020, 1, 1), new DateTime(2030, 1, 1));
             Assert.Equal(2, stored.Rows.Count);
+
+            // both started again with the logger silent: no old rows, no old IDs
+            line.StopStandIn();
+            Run(records);
+            Assert.False(records.IsSuccess);
+            Assert.Null(records.RecordsTable);
+            Run(download);
+            Assert.False(download.IsSuccess);
+            Assert.Empty(download.StoredRecordIDs);
         }
 
         [Fact]
@@ -287,6 +304,15 @@ namespace LOGControl.Tests
             Assert.Equal("Zeitgesteuert", pdl.ReadRecordName(3));
             Assert.Equal((byte)1, pdl.ReadMeasureInputs(3));
             Assert.Throws<DataLoggerCmdException>(() => pdl.GetCurrentRecordID());
+
+            // the same action started again for the next record: the stop of the run before does not end it
+            Run(tcm);
+            Run(running, delegate
+            {
+                Wait(() => { lock (read) return read.Count > 3; }, 20);
+                running.CloseMeasurement();
+            });
+            Assert.Equal(4u, pdl.GetCurrentRecordID());
         }
 
         /// <summary>A PreDatLog that counts the pings: ReadFirmwareVersion gives 1.0.0.0 when the logger does not answer.</summary>

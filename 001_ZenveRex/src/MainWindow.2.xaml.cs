@@ -405,6 +405,7 @@ namespace ZenveRex
         {
             try
             {
+                Action_ConnectionPing_Lock();
                 this.IsConnectionOpenValidaten();
 
                 UserMessageResult result = UserMessages.ShowQuestion(Com.Utils.LanguageManager["Question_DeleteLastRecord"]);
@@ -432,6 +433,10 @@ namespace ZenveRex
             {
                 UserMessages.ShowSystemError(Com.Utils.LanguageManager["Error_Msg_DeleteLastRecord"], exc);
             }
+            finally
+            {
+                Action_ConnectionPing_Unlock();
+            }
         }
         #endregion
 
@@ -440,6 +445,7 @@ namespace ZenveRex
         {
             try
             {
+                Action_ConnectionPing_Lock();
                 this.IsConnectionOpenValidaten();
 
                 UserMessageResult result = UserMessages.ShowQuestion(Com.Utils.LanguageManager["Question_ClearRecords"]);
@@ -466,6 +472,10 @@ namespace ZenveRex
                 // This reuses the error text for deleting the last record, even though this
                 // handler clears all records.
                 UserMessages.ShowSystemError(Com.Utils.LanguageManager["Error_Msg_DeleteLastRecord"], exc);
+            }
+            finally
+            {
+                Action_ConnectionPing_Unlock();
             }
         }
         #endregion

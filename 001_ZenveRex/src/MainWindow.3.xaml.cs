@@ -935,6 +935,7 @@ namespace ZenveRex
     {
       try
       {
+        Action_ConnectionPing_Lock();
         TELTAVIODateTime dt = new TELTAVIODateTime();
         // The logger keeps the year as an offset from 2000 in one byte, so 2025 is sent as 25.
         // Years before 2000 or after 2255 make Convert.ToByte throw an OverflowException, which
@@ -970,6 +971,10 @@ namespace ZenveRex
       {
         UserMessages.ShowSystemError(ex);
       }
+      finally
+      {
+        Action_ConnectionPing_Unlock();
+      }
     }
     #endregion
 
@@ -983,6 +988,7 @@ namespace ZenveRex
     {
       try
       {
+        Action_ConnectionPing_Lock();
         TELTAVIODateTime dt = new TELTAVIODateTime();
         DateTime t = DateTime.Now;
         // Same offset-from-2000 byte as the manual setting: the PC year 2025 becomes 25, and years
@@ -1013,6 +1019,10 @@ namespace ZenveRex
       catch (Exception ex)
       {
         UserMessages.ShowSystemError(ex);
+      }
+      finally
+      {
+        Action_ConnectionPing_Unlock();
       }
     }
     #endregion

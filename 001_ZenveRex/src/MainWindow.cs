@@ -23,6 +23,7 @@ namespace ZenveRex
         {
             try
             {
+                Action_ConnectionPing_Lock();
                 // Only PreDatLog devices can report their clock here; for any other device type
                 // the click does nothing.
                 if (DataLoggerDevice is PreDatLog)
@@ -45,6 +46,10 @@ namespace ZenveRex
             catch (Exception exc)
             {
                 UserMessages.ShowSystemError(exc);
+            }
+            finally
+            {
+                Action_ConnectionPing_Unlock();
             }
         }
 

@@ -18,13 +18,12 @@ namespace ZenveRex.Actions
         private TELTAVIODataAdapter dataAdapter;
         private bool deleteRecordsAfterDownload;
         /// <summary>
-        /// Starts empty and is replaced only after all series are processed, so a failed run leaves
-        /// the previous value.
+        /// Emptied when a run starts and filled only after all series are processed.
         /// </summary>
         private ulong[] pStoredRecordIDs = new ulong[0];
         /// <summary>
         /// Series that only partly downloaded are collected here while their partial data is still
-        /// stored. The list is never cleared, so a reused instance keeps earlier entries.
+        /// stored. The list is cleared when a run starts.
         /// </summary>
         private LinkedList<IncompleateDownloadException> incompleteDownloads = new LinkedList<IncompleateDownloadException>();
 
@@ -115,6 +114,9 @@ namespace ZenveRex.Actions
                 List<ulong> list = new List<ulong>();
                 ZenveRex.ProgressStates.DownloadMeasurementsProgrssState state = new ZenveRex.ProgressStates.DownloadMeasurementsProgrssState();
                 download.IsRunning = true;
+                download.IsSuccess = false;
+                download.StoredRecordIDs = new ulong[0];
+                download.incompleteDownloads.Clear();
                 download.OnBeginProcessingEx(new BeginProcessEventArgs(state));
                 System.Diagnostics.Debug.WriteLine(@"[DownloadMeasurements.Run] Lade DataLoggerInfoID");
                 DownloadDataLoggerInfo info = new DownloadDataLoggerInfo();
@@ -126,8 +128,7 @@ namespace ZenveRex.Actions
                 // later step needs the ID from the one before it.
                 info.StartWaitFinish();
                 System.Diagnostics.Debug.WriteLine(string.Format("[DownloadMeasurements.Run] DataLoggerInfoID bilden. IsSuccess={0} value={1} ", info.IsSuccess, info.Result_DataLoggerInfoID));
-                // Non-short-circuit OR; both sides are safe to evaluate. An early return leaves
-                // IsSuccess as it was.
+                // Non-short-circuit OR; both sides are safe to evaluate.
                 if (!info.IsSuccess | !info.Result_DataLoggerInfoID.HasValue)
                 {
                     return;

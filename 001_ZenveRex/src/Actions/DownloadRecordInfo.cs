@@ -144,6 +144,7 @@ namespace ZenveRex.Actions
                 _this.IsRunning = true;
                 _this.RunCounter += 1;
                 _this.IsSuccess = false;
+                _this.RecordsTable = null;
 
                 DataLoggerDevice device = _this.DataLogger;
                 // The ID is copied once so a change from another thread during the run does not

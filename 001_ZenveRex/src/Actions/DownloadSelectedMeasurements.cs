@@ -112,8 +112,7 @@ namespace ZenveRex.Actions
                 }
                 return obj;
             }
-            // Set once at the end of a fully successful run; after a failure it keeps the previous
-            // run's IDs.
+            // Emptied when a run starts, set at the end of a fully successful run.
             private set
             {
                 lock (syncRoot)
@@ -184,6 +183,8 @@ namespace ZenveRex.Actions
                 actual = (DownloadSelectedMeasurements)args;
 
                 actual.IsRunning = true;
+                actual.IsSuccess = false;
+                actual.StoredRecordIDs = new ulong[0];
 
                 // die Liste der unvollständig geladenen Messwerte leeren
                 actual.incompleteDownloads.Clear();
@@ -214,8 +215,8 @@ namespace ZenveRex.Actions
                 
                 if (!(downloadDataLoggerInfo.IsSuccess && downloadDataLoggerInfo.Result_DataLoggerInfoID.HasValue))
                 {
-                    // Leaves without setting IsSuccess or an exception here; the finally block
-                    // still raises OnEndProcessing.
+                    // Leaves with IsSuccess false and no exception; the finally block still
+                    // raises OnEndProcessing.
                     return;
                 }
 

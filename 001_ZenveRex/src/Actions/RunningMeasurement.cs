@@ -222,9 +222,8 @@ namespace ZenveRex.Actions
 
                     // Flags Rücksetzen
                     Actual.pDoCloseMeasurement = false;
+                    Actual.pDoStopMeasurement = false;
 
-                    // Only the close request is reset at start; a stop request left over from an
-                    // earlier run stays set and ends the loop after its first pass.
                     Actual.IsRunning = true;
                     Actual.IsSuccess = false;
 
