@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Threading;
+using TELTAVIO.Data.NMEA;
 using TELTAVIO.Data.V3;
 using TELTAVIO.Devices;
 using Xunit;
@@ -146,6 +147,7 @@ namespace LOGControl.Tests
             loggerInfo.StartWaitFinish();
             Assert.True(loggerInfo.IsSuccess, "" + loggerInfo.LastException);
 
+            Assert.Equal(new Version(2, 0, 20), logger.FirmwareVersion);
             for (int run = 0; run < 2; run++)
             {
                 DataTable records = RecordInfo().RecordsTable;
@@ -192,7 +194,8 @@ namespace LOGControl.Tests
             Assert.True(adapter.SelectRecordInfo(ids[0], out byte stopInfo, out DateTime _, out Version version));
             Assert.Equal((byte)2, stopInfo);
             Assert.Equal("2.0.5", version.ToString(3));
-            Assert.True(adapter.ExistsGPGGAData(ids[0]));
+            adapter.SelectGPGGAData(ids[0], out GPGGAData _, out GPGGAData gpsStop);
+            Assert.Equal(new float[] { 120040f, 5230.124f }, new float[] { gpsStop.UTCTimeData, gpsStop.Latitude });
             Assert.False(adapter.ExistsGPGGAData(ids[1]));
         }
 
@@ -243,7 +246,7 @@ namespace LOGControl.Tests
             UploadOptions upload = new UploadOptions();
             upload.DataLogger = logger;
             upload.OptionValues.Clear();
-            upload.OptionValues.Add("DeviceName", "Netz Nord 7");
+            upload.OptionValues.Add("DeviceName", "Netz West 2");
             upload.OptionValues.Add("Company", "Wasserverband");
             upload.OptionValues.Add("Street", "Am Turm 3");
             upload.OptionValues.Add("Location", "Talheim");
@@ -257,7 +260,7 @@ namespace LOGControl.Tests
 
             Run(download);
             Assert.True(download.IsSuccess, download.ErrorOptionStep);
-            Assert.Equal(new object[] { "Netz Nord 7", "Wasserverband", "Am Turm 3", "Talheim", "98765", "0555-1", 8.0, 4.0, 5m },
+            Assert.Equal(new object[] { "Netz West 2", "Wasserverband", "Am Turm 3", "Talheim", "98765", "0555-1", 8.0, 4.0, 5m },
                 Array.ConvertAll(new string[] { "DeviceName", "Company", "Street", "Location", "Executer", "Phone", "Brightness", "Contrast", "LightingTime" }, k => download.Results[k]));
         }
 

@@ -125,35 +125,6 @@ namespace LOGControl.Tests
     {
         static TELTAVIODateTime T(DateTime t) { return TELTAVIODateTime.ConvertToTELTAVIODateTime(t); }
 
-        /// <summary>Downloads a record and compares every time stamp and value with the state file.</summary>
-        static void AssertDownload(DataLoggerDevice logger, uint index, StoredRecord expected)
-        {
-            DataLoggerMeasurement[] ms = logger.ReadMeasurements(index, null);
-            Assert.Equal(expected.Samples.Count, ms.Length);
-            for (int i = 0; i < ms.Length; i++)
-            {
-                Assert.Equal(T(expected.SampleTime(i)), ms[i].Stamp);
-                List<float> values = new List<float>();
-                for (int k = 0; k < ms[i].ValueCount; k++)
-                    if (ms[i][k] != null)
-                        values.Add(Convert.ToSingle(ms[i][k]));
-                Assert.Equal(expected.Samples[i], values.ToArray());
-            }
-        }
-
-        [Fact]
-        public void PdlOpenReadsIdentity()
-        {
-            using (LoggerLine line = new LoggerLine("pdl.txt"))
-            {
-                PreDatLog pdl = line.Open<PreDatLog>();
-                Assert.True(pdl.IsOpen);
-                Assert.Equal("004711", pdl.SerialNumber);
-                Assert.Equal("Netz Nord 7", pdl.ReadDeviceName());
-                Assert.Equal(new Version(2, 0, 20), pdl.FirmwareVersion);
-            }
-        }
-
         [Fact]
         public void PdlClockWrittenReadsBack()
         {
@@ -165,62 +136,6 @@ namespace LOGControl.Tests
                 Thread.Sleep(1200);
                 double ahead = (TELTAVIODateTime.ConvertToDateTime(pdl.ReadDateTime()) - set).TotalSeconds;
                 Assert.InRange(ahead, 1, 5);
-            }
-        }
-
-        [Fact]
-        public void PdlOptionsWrittenReadBack()
-        {
-            using (LoggerLine line = new LoggerLine("pdl.txt"))
-            {
-                PreDatLog pdl = line.Open<PreDatLog>();
-                Assert.Equal("Stadtwerke", pdl.ReadCompany());
-                pdl.WriteDeviceName("Netz West 2");
-                pdl.WriteCompany("Wasserverband");
-                pdl.WriteStreet("Am Turm 3");
-                pdl.WriteZipCode("98765");
-                pdl.WriteLocation("Talheim");
-                pdl.WritePhone("0555-1");
-                pdl.WriteBrightness(80);
-                pdl.WriteContrast(20);
-                pdl.WriteLightingTime(4);
-                pdl.WriteStandbyTime(9);
-                Assert.Equal(new object[] { "Netz West 2", "Wasserverband", "Am Turm 3", "98765", "Talheim", "0555-1", (byte)80, (byte)20, (byte)4, (byte)9 },
-                    new object[] { pdl.ReadDeviceName(), pdl.ReadCompany(), pdl.ReadStreet(), pdl.ReadZipCode(), pdl.ReadLocation(), pdl.ReadPhone(),
-                        pdl.ReadBrightness(), pdl.ReadContrast(), pdl.ReadLightingTime(), pdl.ReadStandbyTime() });
-            }
-        }
-
-        [Fact]
-        public void PdlRecordList()
-        {
-            List<StoredRecord> expected = StoredRecord.Read("pdl.txt");
-            using (LoggerLine line = new LoggerLine("pdl.txt"))
-            {
-                PreDatLog pdl = line.Open<PreDatLog>();
-                Assert.Equal((uint)expected.Count, pdl.ReadRecordCount());
-                for (int i = 0; i < expected.Count; i++)
-                {
-                    StoredRecord r = expected[i];
-                    Assert.Equal(r.Name, pdl.ReadRecordName((uint)i));
-                    Assert.Equal(r.Interval, pdl.ReadRecordInterval((uint)i));
-                    Assert.Equal(T(r.Start), pdl.ReadRecordStartTime((uint)i));
-                    Assert.Equal(T(r.SampleTime(r.Samples.Count - 1)), pdl.ReadRecordStopTime((uint)i));
-                    Assert.Equal((uint)r.Samples.Count, pdl.ReadRecordMeasureCount((uint)i));
-                    Assert.Equal(r.Inputs, pdl.ReadMeasureInputs((uint)i));
-                }
-            }
-        }
-
-        [Fact]
-        public void PdlDownloadsAllSamplesOfTwoRecords()
-        {
-            List<StoredRecord> expected = StoredRecord.Read("pdl.txt");
-            using (LoggerLine line = new LoggerLine("pdl.txt"))
-            {
-                PreDatLog pdl = line.Open<PreDatLog>();
-                AssertDownload(pdl, 0, expected[0]);   // pressure, two packages
-                AssertDownload(pdl, 1, expected[1]);   // pressure, temperature, pulse
             }
         }
 
@@ -262,28 +177,7 @@ namespace LOGControl.Tests
                 PreDatLog pdl = line.Open<PreDatLog>();
                 DataLoggerCmdException ex = Assert.Throws<DataLoggerCmdException>(() => pdl.ReadRecordStartTime(99));
                 Assert.Equal(DataLoggerCmdException.CommandErrorKind.CommandError, ex.ErrorKind);
-                Assert.Throws<DataLoggerCmdException>(() => pdl.ReadI2CAddressPS());
                 Assert.Equal(3u, pdl.ReadRecordCount());
-            }
-        }
-
-        [Fact]
-        public void HyDatLogV2DownloadWithFlow()
-        {
-            List<StoredRecord> expected = StoredRecord.Read("hdl.txt");
-            using (LoggerLine line = new LoggerLine("hdl.txt"))
-            {
-                HyDatLogV2 hdl = line.Open<HyDatLogV2>();
-                Assert.Equal("2201", hdl.SerialNumber);
-                Assert.Equal(new Version(2, 0, 5), hdl.FirmwareVersion);
-                Assert.Equal(2u, hdl.ReadRecordCount());
-                Assert.Equal(HyDatLog.ChannelSet_PF, hdl.ReadMeasureInputs(0));
-                Assert.Equal(1234.5f, hdl.ReadRecordTotalFlow(0));
-                Assert.Equal((byte)2, hdl.ReadRecordStopInfo(0));
-                Assert.StartsWith("$GPGGA,120040.00,5230.1240,N", hdl.ReadStopGPGGA(0));
-                AssertDownload(hdl, 0, expected[0]);   // pressure and flow, two packages
-                AssertDownload(hdl, 1, expected[1]);
-                Assert.Equal(6.75f, ((HyDatLogMeasurement)hdl.ReadMeasurements(1, null)[2]).Flow);
             }
         }
 

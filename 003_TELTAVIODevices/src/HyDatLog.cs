@@ -223,7 +223,16 @@ namespace TELTAVIO.Devices
             finally
             {
                 // As PreDatLog.Open: a failed open closes the port again, so Open can be retried.
-                if (!opened && IsOpen) { try { Close(); } catch (Exception) { } }
+                if (!opened && IsOpen)
+                {
+                    try
+                    {
+                        Close();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
             }
         }
 

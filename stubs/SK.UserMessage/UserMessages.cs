@@ -1,7 +1,7 @@
 // Stand-in for the outside library SK.UserMessage, written from its callers in 001_ZenveRex and
 // 004_TELTAVIOGui: WPF message boxes for information, questions, input and system errors, and an
 // error log file that keeps only the last MaximumLogs entries. Built without WPF (net10.0, for the
-// tests) a message only goes to the debug output and a question is answered No.
+// action files that the tests compile by link) it holds the error log alone.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,26 +12,30 @@ using System.Windows;
 
 namespace SK.UserMessage
 {
+#if WINDOWS
     public enum UserMessageResult
     {
         Yes,
         No
     }
+#endif
 
     public static class UserMessages
     {
-        private enum Kind { Info, Question, InputError, SystemError }
-
         // Every log entry starts with a line that begins with this mark.
         private const string EntryMark = "#### ";
         private static readonly object logLock = new object();
 
-        public static bool ShowWindowTopmost { get; set; }
         public static bool EnabledErrorLog { get; set; }
         public static string ErrorLogFilename { get; set; }
         public static int MaximumLogs { get; set; } = 200;
-        public static bool WriteSystemErrorsToErrorLog { get; set; }
         public static bool WriteDebugOutput { get; set; }
+
+#if WINDOWS
+        private enum Kind { Info, Question, InputError, SystemError }
+
+        public static bool ShowWindowTopmost { get; set; }
+        public static bool WriteSystemErrorsToErrorLog { get; set; }
 
         public static void ShowInfo(string message)
         {
@@ -84,6 +88,17 @@ namespace SK.UserMessage
             Show(text, "Systemfehler", Kind.SystemError);
         }
 
+        /// <summary>Shows the message; true when a question was answered Yes.</summary>
+        private static bool Show(string message, string caption, Kind kind)
+        {
+            MessageBoxImage image = kind == Kind.Question ? MessageBoxImage.Question : kind == Kind.InputError ? MessageBoxImage.Warning
+                : kind == Kind.SystemError ? MessageBoxImage.Error : MessageBoxImage.Information;
+            // WPF offers no topmost flag of its own; a box on the default desktop is shown above all windows.
+            return MessageBox.Show(message, caption, kind == Kind.Question ? MessageBoxButton.YesNo : MessageBoxButton.OK, image, MessageBoxResult.None,
+                ShowWindowTopmost ? MessageBoxOptions.DefaultDesktopOnly : MessageBoxOptions.None) == MessageBoxResult.Yes;
+        }
+#endif
+
         /// <summary>
         /// Appends an entry to the error log file; when the file then holds more than MaximumLogs
         /// entries, the oldest ones are dropped.
@@ -122,21 +137,6 @@ namespace SK.UserMessage
                 // The log is called from catch blocks; a failing log must not raise a new error there.
                 System.Diagnostics.Debug.WriteLine("ErrorLog: " + logEx.Message);
             }
-        }
-
-        /// <summary>Shows the message; true when a question was answered Yes.</summary>
-        private static bool Show(string message, string caption, Kind kind)
-        {
-#if WINDOWS
-            MessageBoxImage image = kind == Kind.Question ? MessageBoxImage.Question : kind == Kind.InputError ? MessageBoxImage.Warning
-                : kind == Kind.SystemError ? MessageBoxImage.Error : MessageBoxImage.Information;
-            // WPF offers no topmost flag of its own; a box on the default desktop is shown above all windows.
-            return MessageBox.Show(message, caption, kind == Kind.Question ? MessageBoxButton.YesNo : MessageBoxButton.OK, image, MessageBoxResult.None,
-                ShowWindowTopmost ? MessageBoxOptions.DefaultDesktopOnly : MessageBoxOptions.None) == MessageBoxResult.Yes;
-#else
-            System.Diagnostics.Debug.WriteLine(caption + ": " + message);
-            return false;
-#endif
         }
     }
 }
