@@ -234,9 +234,9 @@ namespace TELTAVIO.Gui
 
                                 // Zooms only when the dragged span reaches SmallestInterval steps;
                                 // a shorter drag keeps the old range but still refreshes, and
-                                // dragging leftwards leaves the step difference negative, so no
-                                // zoom.
-                                if ((this.MouseOverXAxisIntervalStep.Value - this.pSelectedXAxisRangeStart) >= this.SmallestInterval.Value)
+                                // dragging leftwards leaves the step difference negative (taken as
+                                // long, so the unsigned steps do not wrap), so no zoom.
+                                if (((long)this.MouseOverXAxisIntervalStep.Value - this.pSelectedXAxisRangeStart) >= this.SmallestInterval.Value)
                                 {
                                     this.XAxis_Minimum = (float)this.pSelectedXAxisRangeStart;
                                     this.XAxis_Maximum = (float)this.MouseOverXAxisIntervalStep.Value;
