@@ -477,7 +477,6 @@ namespace TELTAVIO.Gui
 				lineItem.Points = PreasurePoints;
 				lineItem.Name = recordName;
 				lineItem.Color = this.GetNextPreasureLineBrush();
-				PreasurePoints.Clear();
 				LineItems.Add(lineItem);
 			}
 
@@ -489,7 +488,6 @@ namespace TELTAVIO.Gui
 				lineItem.Points = TemperaturePoints;
 				lineItem.Name = recordName;
 				lineItem.Color = this.GetNextTemperatureLineBrush();
-				PreasurePoints.Clear();
 				LineItems.Add(lineItem);
 			}
 
@@ -501,7 +499,6 @@ namespace TELTAVIO.Gui
 				lineItem.Points = PulsePoints;
 				lineItem.Name = recordName;
 				lineItem.Color = this.GetNextPulseLineBrush();
-				PreasurePoints.Clear();
 				LineItems.Add(lineItem);
 			}
 
@@ -513,7 +510,6 @@ namespace TELTAVIO.Gui
 				lineItem.Points = FlowPoints;
 				lineItem.Name = recordName;
 				lineItem.Color = this.GetNextFlowLineBrush();
-				PreasurePoints.Clear();
 				LineItems.Add(lineItem);
 			}
 
@@ -525,7 +521,6 @@ namespace TELTAVIO.Gui
 				lineItem.Points = TurbidityPoints;
 				lineItem.Name = recordName;
 				lineItem.Color = this.GetNextTurbidityLineBrush();
-				PreasurePoints.Clear();
 				LineItems.Add(lineItem);
 			}
 
@@ -537,7 +532,6 @@ namespace TELTAVIO.Gui
 				lineItem.Points = ConductivityPoints;
 				lineItem.Name = recordName;
 				lineItem.Color = this.GetNextConductivityLineBrush();
-				PreasurePoints.Clear();
 				LineItems.Add(lineItem);
 			}
 
