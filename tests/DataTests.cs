@@ -109,6 +109,17 @@ namespace LOGControl.Tests
         }
 
         [Fact]
+        public void FilteredRecordCountMatchesFilteredList()
+        {
+            ulong a = Logger("111111", "PDL");
+            Pdl(a, "alt", T0.AddDays(-30), 1, 1f);
+            Pdl(a, "eins", T0, 1, 1f);
+            DateTime from = T0.AddDays(-1), to = T0.AddDays(1);
+            DataTable dt = Fill(t => db.FillRecords(t, a, from, to));
+            Assert.Equal((ulong)dt.Rows.Count, db.GetRecordCount(a, from, to));
+        }
+
+        [Fact]
         public void EditAndDeleteLoggerAndRecord()
         {
             ulong a = Logger("111111", "PDL"), h = Logger("333333", "HyDatLog");
@@ -236,6 +247,23 @@ namespace LOGControl.Tests
             Assert.Equal(3UL, db.GetHyMeasureCount(hr));
             Assert.Null(db.SelectOneRecord(r2));
             Assert.Equal(1UL, db.GetRecordCount(a, DateTime.MinValue, DateTime.MaxValue));
+        }
+
+        [Fact]
+        public void RestoredSecurityPointLeavesANewRecordNoOtherRecordsData()
+        {
+            ulong h = Logger("333333", "HyDatLog");
+            Hdl(h, "hyd", 1, 1f);
+            db.CreateSecurityPoint();
+            ulong gone = Hdl(h, "weg", 1, 1f);
+            db.InsertGPSData(gone, new GPGGAData(GpsFix), new GPGGAData(GpsNoRef));
+            db.InsertRecordInfo(gone, 3, T0, new Version(2, 1));
+            db.InsertHydrantReport(gone, "Nord", "Hauptstr. 5", "Hinweis", "S-17", 40, 1, 2, 16, 80, 500, 100, 1, "E1", "F1",
+                T0.AddYears(-9), null, "2027", 1, 0, 0, 12, "M-1", "S-2", 0, T0, "Meier", "MK", "Dichtung", "");
+
+            db.RestoreSecurityPoint(db.GetSecurityPoints()[0]);
+            ulong rec = Hdl(h, "neu", 1, 1f);
+            Assert.False(db.ExistsGPGGAData(rec) || db.ExistsRecordInfo(rec) || db.ExistsHydrantReport(rec));
         }
 
         [Fact]

@@ -110,6 +110,7 @@ namespace ZenveRex
 
       // Datenbankzugriff öffnen
       DataAdapter.Source = ProgramOptions.Settings.DatabaseDirectory;
+      DataAdapter.SecurityPointCount = ProgramOptions.Settings.MaximumSecurityPoitCount;
       DataAdapter.Open();
     }
     #endregion
@@ -394,9 +395,8 @@ namespace ZenveRex
           , DatePicker_Filter_From.SelectedDate.Value
           , DatePicker_Filter_To.SelectedDate.Value);
 
-        // The count passes DateTime.MinValue and DateTime.MaxValue, so it covers every record of
-        // the logger. The date filter used by FillRecords above does not apply here.
-        Record_Count = DataAdapter.GetRecordCount(dataLoggerID.Value, DateTime.MinValue, DateTime.MaxValue);
+        // The count uses the same date filter as FillRecords above.
+        Record_Count = DataAdapter.GetRecordCount(dataLoggerID.Value, DatePicker_Filter_From.SelectedDate.Value, DatePicker_Filter_To.SelectedDate.Value);
         // This is a ceiling division. With 45 records and 20 per page, 45 / 20 = 2, and the
         // remainder of 5 adds a third page. With 0 records the page count stays 0.
         Record_Page_Count = (uint)(Record_Count / ProgramOptions.Settings.RecordCountPerPage);

@@ -243,9 +243,11 @@ namespace ZenveRex
 
                 foreach (DataRow row in table.Rows)
                 {
-                    // Each row's TotalFlow is cast as a float; a null or non-float value throws
-                    // and leaves only the rows read so far in value.
-                    value += (float)row["TotalFlow"];
+                    // Records without a total (DBNull) are skipped.
+                    if (!(row["TotalFlow"] is DBNull))
+                    {
+                        value += (float)row["TotalFlow"];
+                    }
                 }
             }
             catch (Exception ex)

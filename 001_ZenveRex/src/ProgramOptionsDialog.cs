@@ -325,6 +325,7 @@ namespace ZenveRex
             }
 
             DataAdapter.Source = optionData.Settings.DatabaseDirectory;
+            DataAdapter.SecurityPointCount = optionData.Settings.MaximumSecurityPoitCount;
 
             // prepare the database
             DataAdapter.Open();

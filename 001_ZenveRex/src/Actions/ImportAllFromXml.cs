@@ -382,6 +382,7 @@ namespace ZenveRex.Actions
 					switch (importOptions)
 					{
 						case ImportAllOptionsWindow.ImportOptions.IngnoreExists:
+						case ImportAllOptionsWindow.ImportOptions.OverrideExists:
 						case ImportAllOptionsWindow.ImportOptions.ResetDatabase:
 							UInt64? dbLoggerID = parent.DataAdapter.GetDataLoggerID(row);
 							if (dbLoggerID.HasValue)
@@ -412,6 +413,7 @@ namespace ZenveRex.Actions
 					switch (importOptions)
 					{
 						case ImportAllOptionsWindow.ImportOptions.IngnoreExists:
+						case ImportAllOptionsWindow.ImportOptions.OverrideExists:
 						case ImportAllOptionsWindow.ImportOptions.ResetDatabase:
 							// A record whose logger ID was not mapped is skipped entirely.
 							UInt64 loggerInfoID = Convert.ToUInt64(row["DataLoggerInfoID"]);
@@ -422,8 +424,14 @@ namespace ZenveRex.Actions
 								row["DataLoggerInfoID"] = dictLoggerKeys[loggerInfoID];
 								// The record lookup uses the full time range. If the record
 								// already exists, it gets no mapping, so its measurements, GPS
-								// data and infos below are all skipped.
+								// data and infos below are all skipped; with override existing
+								// it is removed and imported again.
 								UInt64? dbRecordID = parent.DataAdapter.GetRecordID(row, DateTime.MinValue, DateTime.MaxValue);
+								if (dbRecordID.HasValue && importOptions == ImportAllOptionsWindow.ImportOptions.OverrideExists)
+								{
+									parent.DataAdapter.RemoveRecord(dbRecordID.Value);
+									dbRecordID = null;
+								}
 								if (!dbRecordID.HasValue)
 								{
 									newID = parent.DataAdapter.InsertRecord(row);
@@ -438,7 +446,7 @@ namespace ZenveRex.Actions
 				}
 				if (preDatLogMeasTable != null)
 				{
-					if (importOptions == ImportAllOptionsWindow.ImportOptions.IngnoreExists || importOptions == ImportAllOptionsWindow.ImportOptions.ResetDatabase)
+					if (importOptions == ImportAllOptionsWindow.ImportOptions.IngnoreExists || importOptions == ImportAllOptionsWindow.ImportOptions.OverrideExists || importOptions == ImportAllOptionsWindow.ImportOptions.ResetDatabase)
 					{
 						List<UInt64> listReRecordsDone = new List<UInt64>();
 						progrssState.SetProgressStep("ProgressState_ImportPreDatLogMeasures");
@@ -452,10 +460,9 @@ namespace ZenveRex.Actions
 								row["RecordID"] = dictRecordKeys[oldID];
 								parent.DataAdapter.InsertPreDatLogMeasurement(row);
 							}
-							// This collects the record ID after remapping. Rows with an unmapped
-							// old ID add their old ID, which is then also passed to
-							// RestoreRecordMeasureCount.
-							if (listReRecordsDone.IndexOf(Convert.ToUInt64(row["RecordID"])) < 0)
+							// This collects the record ID after remapping, only for records imported
+							// in this run.
+							if (dictRecordKeys.ContainsKey(oldID) && listReRecordsDone.IndexOf(Convert.ToUInt64(row["RecordID"])) < 0)
 							{
 								listReRecordsDone.Add(Convert.ToUInt64(row["RecordID"]));
 							}
@@ -471,7 +478,7 @@ namespace ZenveRex.Actions
 				}
 				if (hyDatLogMeasTable != null)
 				{
-					if (importOptions == ImportAllOptionsWindow.ImportOptions.IngnoreExists || importOptions == ImportAllOptionsWindow.ImportOptions.ResetDatabase)
+					if (importOptions == ImportAllOptionsWindow.ImportOptions.IngnoreExists || importOptions == ImportAllOptionsWindow.ImportOptions.OverrideExists || importOptions == ImportAllOptionsWindow.ImportOptions.ResetDatabase)
 					{
 						List<UInt64> listReRecordsDone = new List<UInt64>();
 						progrssState.SetProgressStep("ProgressState_ImportHyDatLogMeasures");
@@ -485,7 +492,7 @@ namespace ZenveRex.Actions
 								row["RecordID"] = dictRecordKeys[oldID];
 								parent.DataAdapter.InsertHyDatLogMeasurement(row);
 							}
-							if (listReRecordsDone.IndexOf(Convert.ToUInt64(row["RecordID"])) < 0)
+							if (dictRecordKeys.ContainsKey(oldID) && listReRecordsDone.IndexOf(Convert.ToUInt64(row["RecordID"])) < 0)
 							{
 								listReRecordsDone.Add(Convert.ToUInt64(row["RecordID"]));
 							}
@@ -499,7 +506,7 @@ namespace ZenveRex.Actions
 				}
 				if (hyDatLogGPSTable != null)
 				{
-					if (importOptions == ImportAllOptionsWindow.ImportOptions.IngnoreExists || importOptions == ImportAllOptionsWindow.ImportOptions.ResetDatabase)
+					if (importOptions == ImportAllOptionsWindow.ImportOptions.IngnoreExists || importOptions == ImportAllOptionsWindow.ImportOptions.OverrideExists || importOptions == ImportAllOptionsWindow.ImportOptions.ResetDatabase)
 					{
 						progrssState.SetProgressStep("ProgressState_ImportHyDatLogGPS");
 						progrssState.SetMaximumStep("ProgressState_ImportHyDatLogGPS", Convert.ToSingle(hyDatLogGPSTable.Rows.Count));
@@ -619,6 +626,7 @@ namespace ZenveRex.Actions
 				switch (importOptions)
 				{
 					case ImportAllOptionsWindow.ImportOptions.IngnoreExists:
+					case ImportAllOptionsWindow.ImportOptions.OverrideExists:
 					case ImportAllOptionsWindow.ImportOptions.ResetDatabase:
 						{
 							var dbLoggerID = parent.DataAdapter.GetDataLoggerID(sn, des, company, street, zip, city, phone, "PDL", new Version(1, 0, 0, 0));
@@ -669,13 +677,20 @@ namespace ZenveRex.Actions
 				switch (importOptions)
 				{
 					case ImportAllOptionsWindow.ImportOptions.IngnoreExists:
+					case ImportAllOptionsWindow.ImportOptions.OverrideExists:
 					case ImportAllOptionsWindow.ImportOptions.ResetDatabase:
 						// The old header ID is narrowed to UInt32 before use as a key, matching
 						// the UInt32 key read from the measurement rows.
 						oldID = Convert.ToUInt32(recordInfo["ID_RecordHeader"]);
 						// An existing record with the same logger, description and times is not
-						// imported again, and neither are its measurements.
+						// imported again, and neither are its measurements; with override
+						// existing it is removed and imported again.
 						var dbRecordID = parent.DataAdapter.GetRecordID(serialNumber, description, startTime, stopTime);
+						if (dbRecordID.HasValue && importOptions == ImportAllOptionsWindow.ImportOptions.OverrideExists)
+						{
+							parent.DataAdapter.RemoveRecord(dbRecordID.Value);
+							dbRecordID = null;
+						}
 						if (!dbRecordID.HasValue)
 						{
 							newID = parent.DataAdapter.InsertRecord(serialNumber, description, startTime, stopTime, intervall, measureKind, null);
@@ -803,6 +818,7 @@ namespace ZenveRex.Actions
 				switch (importOptions)
 				{
 					case ImportAllOptionsWindow.ImportOptions.IngnoreExists:
+					case ImportAllOptionsWindow.ImportOptions.OverrideExists:
 					case ImportAllOptionsWindow.ImportOptions.ResetDatabase:
 						{
 							var dbLoggerID = parent.DataAdapter.GetDataLoggerID(sn, des, company, street, zip, city, phone, "HyDatLog", new Version(1, 0, 0, 0));
@@ -848,11 +864,17 @@ namespace ZenveRex.Actions
 				switch (importOptions)
 				{
 					case ImportAllOptionsWindow.ImportOptions.IngnoreExists:
+					case ImportAllOptionsWindow.ImportOptions.OverrideExists:
 					case ImportAllOptionsWindow.ImportOptions.ResetDatabase:
 						// HyDatLog headers key on their OID column, while the measurement rows
 						// reference ID_RecordHeader.
 						oldID = Convert.ToUInt32(recordInfo["OID"]);
 						var dbRecordID = parent.DataAdapter.GetRecordID(serialNumber, description, startTime, stopTime);
+						if (dbRecordID.HasValue && importOptions == ImportAllOptionsWindow.ImportOptions.OverrideExists)
+						{
+							parent.DataAdapter.RemoveRecord(dbRecordID.Value);
+							dbRecordID = null;
+						}
 						if (!dbRecordID.HasValue)
 						{
 							newID = parent.DataAdapter.InsertRecord(serialNumber, description, startTime, stopTime, intervall, measureKind, null);

@@ -351,6 +351,11 @@ namespace TELTAVIO.Data.V3
         /// Definiert die Maximale Anzahl von Sicherheitspunkten die vorhalten sind.
         /// </summary>
         public uint SecurityPointCount { get { return m_SecurityPointCount; } set { m_SecurityPointCount = value; } }
+
+        /// <summary>
+        /// Die Dateien aller Tabellen des Datenordners, die ein Sicherheitspunkt enthält.
+        /// </summary>
+        private string[] TableSources { get { return new string[] { DataLoggerInfoTable.Source, RecordTable.Source, RecordInfoTable.Source, PreDatLogMesurementTable.Source, HyDatLogV2MesurementTable.Source, GPSTable.Source, HydrantReportTable.Source }; } }
         #endregion
 
         #region c'tor d`tor
@@ -1076,12 +1081,14 @@ namespace TELTAVIO.Data.V3
         }
 
         /// <summary>
-        /// Liefert die Anzahl der Messreihen des angegebenen Datenloggers zurück.
+        /// Liefert die Anzahl der Messreihen des angegebenen Datenloggers im angegebenen Zeitbereich zurück.
         /// </summary>
         /// <param name="dataLoggerInfoID">Primärschlüssel des Datenloggers</param>
+        /// <param name="dateFrom">Zeitbereichsangabe</param>
+        /// <param name="dateTo">Zeitbereichsangabe</param>
         public UInt64 GetRecordCount(UInt64 dataLoggerInfoID, DateTime dateFrom, DateTime dateTo)
         {
-            return RecordTable.SelectCount(dataLoggerInfoID);
+            return (UInt64)RecordTable.Select(dataLoggerInfoID, dateFrom, dateTo).Count;
         }
 
         /// <summary>
@@ -2748,48 +2755,16 @@ namespace TELTAVIO.Data.V3
 
             using (Package package = Package.Open(targetFilename, System.IO.FileMode.CreateNew, System.IO.FileAccess.ReadWrite))
             {
-                // The part URI is "/" plus the file name. The restore builds the same URIs from
-                // the same Source paths, so both sides must use identical file names.
-                Uri relUri = new Uri("/" + Path.GetFileName(DataLoggerInfoTable.Source), System.UriKind.Relative);
-                PackagePart part = package.CreatePart(relUri,
-                    "text/plain", CompressionOption.Maximum);
-
-                using (System.IO.FileStream stream = new System.IO.FileStream(DataLoggerInfoTable.Source, FileMode.Open, System.IO.FileAccess.Read))
+                // Every table file of the data folder goes into the archive; the index files are
+                // rebuilt after a restore. The part URI is "/" plus the file name, and the restore
+                // writes each part back under that name.
+                foreach (string source in TableSources)
                 {
-                    CopyStream(stream, part.GetStream());
-                    stream.Close();
-                }
-
-                relUri = new Uri("/" + Path.GetFileName(RecordTable.Source), System.UriKind.Relative);
-                part = package.CreatePart(relUri,
-                    "text/plain", CompressionOption.Maximum);
-
-                using (System.IO.FileStream stream = new System.IO.FileStream(RecordTable.Source, FileMode.Open, System.IO.FileAccess.Read))
-                {
-                    CopyStream(stream, part.GetStream());
-                    stream.Close();
-                }
-
-                relUri = new Uri("/" + Path.GetFileName(PreDatLogMesurementTable.Source), System.UriKind.Relative);
-                part = package.CreatePart(relUri,
-                    "text/plain", CompressionOption.Maximum);
-
-                using (System.IO.FileStream stream = new System.IO.FileStream(PreDatLogMesurementTable.Source, FileMode.Open, System.IO.FileAccess.Read))
-                {
-                    CopyStream(stream, part.GetStream());
-                    stream.Close();
-                }
-
-                // Only four files go into an archive: logger info, records, PDL measurements and
-                // HyDatLog V2 measurements. The index, GPS, record info and hydrant report files
-                // are not part of it.
-                if(HyDatLogV2MesurementTable != null)
-                {
-                    relUri = new Uri("/" + Path.GetFileName(HyDatLogV2MesurementTable.Source), System.UriKind.Relative);
-                    part = package.CreatePart(relUri,
+                    Uri relUri = new Uri("/" + Path.GetFileName(source), System.UriKind.Relative);
+                    PackagePart part = package.CreatePart(relUri,
                         "text/plain", CompressionOption.Maximum);
 
-                    using (System.IO.FileStream stream = new System.IO.FileStream(HyDatLogV2MesurementTable.Source, FileMode.Open, System.IO.FileAccess.Read))
+                    using (System.IO.FileStream stream = new System.IO.FileStream(source, FileMode.Open, System.IO.FileAccess.Read))
                     {
                         CopyStream(stream, part.GetStream());
                         stream.Close();
@@ -2812,70 +2787,30 @@ namespace TELTAVIO.Data.V3
             CreateSecurityPoint(GetNextRestorePointFilename());
 
             // The current files are deleted first because the output streams below use
-            // FileMode.CreateNew, which fails when the file already exists.
-            if (File.Exists(DataLoggerInfoTable.Source))
+            // FileMode.CreateNew, which fails when the file already exists. A table that the
+            // archive does not hold starts empty.
+            foreach (string source in TableSources)
             {
-                File.Delete(DataLoggerInfoTable.Source);
-            }
-            if (File.Exists(RecordTable.Source))
-            {
-                File.Delete(RecordTable.Source);
-            }
-            if (File.Exists(PreDatLogMesurementTable.Source))
-            {
-                File.Delete(PreDatLogMesurementTable.Source);
+                if (File.Exists(source))
+                {
+                    File.Delete(source);
+                }
             }
             if (HyDatLogMesurementTable != null && File.Exists(HyDatLogMesurementTable.Source))
             {
                 File.Delete(HyDatLogMesurementTable.Source);
             }
-            if (HyDatLogV2MesurementTable != null && File.Exists(HyDatLogV2MesurementTable.Source))
-            {
-                File.Delete(HyDatLogV2MesurementTable.Source);
-            }
 
             using (Package package = Package.Open(path, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
-                Uri relUri = new Uri("/" + Path.GetFileName(DataLoggerInfoTable.Source), System.UriKind.Relative);
-                PackagePart part = package.GetPart(relUri);
-
-                using (System.IO.FileStream stream = new System.IO.FileStream(DataLoggerInfoTable.Source, FileMode.CreateNew, System.IO.FileAccess.ReadWrite))
+                foreach (PackagePart part in package.GetParts())
                 {
-                    CopyStream(part.GetStream(), stream);
-                    stream.Flush();
-                    stream.Close();
-                }
-
-                relUri = new Uri("/" + Path.GetFileName(RecordTable.Source), System.UriKind.Relative);
-                part = package.GetPart(relUri);
-
-                using (System.IO.FileStream stream = new System.IO.FileStream(RecordTable.Source, FileMode.CreateNew, System.IO.FileAccess.ReadWrite))
-                {
-                    CopyStream(part.GetStream(), stream);
-                    stream.Flush();
-                    stream.Close();
-                }
-
-                relUri = new Uri("/" + Path.GetFileName(PreDatLogMesurementTable.Source), System.UriKind.Relative);
-                part = package.GetPart(relUri);
-
-                using (System.IO.FileStream stream = new System.IO.FileStream(PreDatLogMesurementTable.Source, FileMode.CreateNew, System.IO.FileAccess.ReadWrite))
-                {
-                    CopyStream(part.GetStream(), stream);
-                    stream.Flush();
-                    stream.Close();
-                }
-
-                // The V2 part is looked up without a check. Package.GetPart throws if the archive
-                // contains no part with that name.
-                relUri = new Uri("/" + Path.GetFileName(HyDatLogV2MesurementTable.Source), System.UriKind.Relative);
-                part = package.GetPart(relUri);
-
-                using (System.IO.FileStream stream = new System.IO.FileStream(HyDatLogV2MesurementTable.Source, FileMode.CreateNew, System.IO.FileAccess.ReadWrite))
-                {
-                    CopyStream(part.GetStream(), stream);
-                    stream.Flush();
-                    stream.Close();
+                    using (System.IO.FileStream stream = new System.IO.FileStream(Path.Combine(Source, Path.GetFileName(part.Uri.OriginalString)), FileMode.CreateNew, System.IO.FileAccess.ReadWrite))
+                    {
+                        CopyStream(part.GetStream(), stream);
+                        stream.Flush();
+                        stream.Close();
+                    }
                 }
                 package.Close();
             }
