@@ -1102,7 +1102,10 @@ namespace TELTAVIO.Data.V3
             RecordRow record;
 
             record = RecordTable.SelectOneRecord(id);
-            if (record == null) return null;
+            if (record == null)
+            {
+                return null;
+            }
             using (DataTable dt = new DataTable())
             {
                 InitRecordColums(dt);
@@ -2827,7 +2830,10 @@ namespace TELTAVIO.Data.V3
             Close();
             Open();
             Thread rebuild = thread_CreateIndex;
-            if (rebuild != null) rebuild.Join();
+            if (rebuild != null)
+            {
+                rebuild.Join();
+            }
         }
 
         public string[] GetSecurityPoints()
@@ -2951,7 +2957,9 @@ namespace TELTAVIO.Data.V3
                 File.Delete(HyDatLogMesurementTable.Source);
             }
             foreach (string file in new string[] { HyDatLogV2MesurementTable.Source, GPSTable.Source, RecordInfoTable.Source, HydrantReportTable.Source, PreDatLogMesurementTable.IndexTable.Source, HyDatLogV2MesurementTable.IndexTable.Source })
+            {
                 File.Delete(file);
+            }
             PreDatLogMesurementTable.IndexTable.Initialize();
             HyDatLogV2MesurementTable.IndexTable.Initialize();
             Close();
