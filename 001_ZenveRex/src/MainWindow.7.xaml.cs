@@ -618,6 +618,7 @@ namespace ZenveRex
             ActualG469Test.Company = TextBox_G469_Company.Text;
             ActualG469Test.ExecuterName = TextBox_G469_ExecuterName.Text;
             ActualG469Test.OrderNumber = TextBox_G469_OrderNumber.Text;
+            ActualG469Test.TestDateTime = DateTimePicker_G469_TestDate.Value.Value;
             ActualG469Test.MeassureBegin = DateTimePicker_G469_MeasureBegin.Value.Value;
             ActualG469Test.MeassureEnd = DateTimePicker_G469_MeasureEnd.Value.Value;
             ActualG469Test.StrengthTestBegin = DateTimePicker_G469_StrengthTestBegin.Value.Value;
