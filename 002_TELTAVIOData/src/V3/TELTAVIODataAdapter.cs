@@ -2778,6 +2778,24 @@ namespace TELTAVIO.Data.V3
             }
         }
 
+        /// <summary>
+        /// Löscht die Dateien aller Tabellen (TableSources) und die V1-Datei, falls diese geöffnet ist.
+        /// </summary>
+        private void DeleteTableFiles()
+        {
+            foreach (string source in TableSources)
+            {
+                if (File.Exists(source))
+                {
+                    File.Delete(source);
+                }
+            }
+            if (HyDatLogMesurementTable != null && File.Exists(HyDatLogMesurementTable.Source))
+            {
+                File.Delete(HyDatLogMesurementTable.Source);
+            }
+        }
+
         public void RestoreSecurityPoint(string path)
         {
             if (!File.Exists(path))
@@ -2792,17 +2810,7 @@ namespace TELTAVIO.Data.V3
             // The current files are deleted first because the output streams below use
             // FileMode.CreateNew, which fails when the file already exists. A table that the
             // archive does not hold starts empty.
-            foreach (string source in TableSources)
-            {
-                if (File.Exists(source))
-                {
-                    File.Delete(source);
-                }
-            }
-            if (HyDatLogMesurementTable != null && File.Exists(HyDatLogMesurementTable.Source))
-            {
-                File.Delete(HyDatLogMesurementTable.Source);
-            }
+            DeleteTableFiles();
 
             using (Package package = Package.Open(path, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
@@ -2940,26 +2948,9 @@ namespace TELTAVIO.Data.V3
         {
             // Every table file is deleted here, plus the V1 file if it is open, and each index file
             // is created again empty. Open then initializes the tables again and needs no rebuild.
-            if (File.Exists(DataLoggerInfoTable.Source))
-            {
-                File.Delete(DataLoggerInfoTable.Source);
-            }
-            if (File.Exists(RecordTable.Source))
-            {
-                File.Delete(RecordTable.Source);
-            }
-            if (File.Exists(PreDatLogMesurementTable.Source))
-            {
-                File.Delete(PreDatLogMesurementTable.Source);
-            }
-            if (HyDatLogMesurementTable != null && File.Exists(HyDatLogMesurementTable.Source))
-            {
-                File.Delete(HyDatLogMesurementTable.Source);
-            }
-            foreach (string file in new string[] { HyDatLogV2MesurementTable.Source, GPSTable.Source, RecordInfoTable.Source, HydrantReportTable.Source, PreDatLogMesurementTable.IndexTable.Source, HyDatLogV2MesurementTable.IndexTable.Source })
-            {
-                File.Delete(file);
-            }
+            DeleteTableFiles();
+            File.Delete(PreDatLogMesurementTable.IndexTable.Source);
+            File.Delete(HyDatLogV2MesurementTable.IndexTable.Source);
             PreDatLogMesurementTable.IndexTable.Initialize();
             HyDatLogV2MesurementTable.IndexTable.Initialize();
             Close();
