@@ -314,6 +314,20 @@ namespace ZenveRex.Actions
 		}
 
 		/// <summary>
+		/// Entfernt mit "vorhandene überschreiben" die vorhandene Messreihe, damit sie neu importiert wird.
+		/// </summary>
+		/// <returns>Die ID einer vorhandenen Messreihe, die bleibt, sonst null.</returns>
+		private static UInt64? RemoveOverriddenRecord(ImportAllFromXml parent, ImportAllOptionsWindow.ImportOptions importOptions, UInt64? dbRecordID)
+		{
+			if (dbRecordID.HasValue && importOptions == ImportAllOptionsWindow.ImportOptions.OverrideExists)
+			{
+				parent.DataAdapter.RemoveRecord(dbRecordID.Value);
+				return null;
+			}
+			return dbRecordID;
+		}
+
+		/// <summary>
 		/// Führt den Import aus einem DataSet durch
 		/// </summary>
 		/// <param name="ds">Ausgewähltes Dataset.</param>
@@ -426,12 +440,7 @@ namespace ZenveRex.Actions
 								// already exists, it gets no mapping, so its measurements, GPS
 								// data and infos below are all skipped; with override existing
 								// it is removed and imported again.
-								UInt64? dbRecordID = parent.DataAdapter.GetRecordID(row, DateTime.MinValue, DateTime.MaxValue);
-								if (dbRecordID.HasValue && importOptions == ImportAllOptionsWindow.ImportOptions.OverrideExists)
-								{
-									parent.DataAdapter.RemoveRecord(dbRecordID.Value);
-									dbRecordID = null;
-								}
+								UInt64? dbRecordID = RemoveOverriddenRecord(parent, importOptions, parent.DataAdapter.GetRecordID(row, DateTime.MinValue, DateTime.MaxValue));
 								if (!dbRecordID.HasValue)
 								{
 									newID = parent.DataAdapter.InsertRecord(row);
@@ -685,12 +694,7 @@ namespace ZenveRex.Actions
 						// An existing record with the same logger, description and times is not
 						// imported again, and neither are its measurements; with override
 						// existing it is removed and imported again.
-						var dbRecordID = parent.DataAdapter.GetRecordID(serialNumber, description, startTime, stopTime);
-						if (dbRecordID.HasValue && importOptions == ImportAllOptionsWindow.ImportOptions.OverrideExists)
-						{
-							parent.DataAdapter.RemoveRecord(dbRecordID.Value);
-							dbRecordID = null;
-						}
+						var dbRecordID = RemoveOverriddenRecord(parent, importOptions, parent.DataAdapter.GetRecordID(serialNumber, description, startTime, stopTime));
 						if (!dbRecordID.HasValue)
 						{
 							newID = parent.DataAdapter.InsertRecord(serialNumber, description, startTime, stopTime, intervall, measureKind, null);
@@ -869,12 +873,7 @@ namespace ZenveRex.Actions
 						// HyDatLog headers key on their OID column, while the measurement rows
 						// reference ID_RecordHeader.
 						oldID = Convert.ToUInt32(recordInfo["OID"]);
-						var dbRecordID = parent.DataAdapter.GetRecordID(serialNumber, description, startTime, stopTime);
-						if (dbRecordID.HasValue && importOptions == ImportAllOptionsWindow.ImportOptions.OverrideExists)
-						{
-							parent.DataAdapter.RemoveRecord(dbRecordID.Value);
-							dbRecordID = null;
-						}
+						var dbRecordID = RemoveOverriddenRecord(parent, importOptions, parent.DataAdapter.GetRecordID(serialNumber, description, startTime, stopTime));
 						if (!dbRecordID.HasValue)
 						{
 							newID = parent.DataAdapter.InsertRecord(serialNumber, description, startTime, stopTime, intervall, measureKind, null);
