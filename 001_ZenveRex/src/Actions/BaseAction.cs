@@ -312,10 +312,12 @@ namespace ZenveRex.Actions
             this.worker = this.CreateThread();
             this.worker.Start(this);
 
-            // Waits until the counter has moved and IsRunning is false again; checking IsRunning
-            // alone would return at once, before the worker sets it to true. Polls every 50 ms and
+            // Waits until the counter has moved and IsRunning is false again, or until the worker
+            // thread has exited; checking IsRunning alone would return at once, before the worker
+            // sets it to true. Polls every 50 ms and
             // blocks the calling thread, so it must not be called on the UI thread.
-            while((minRunCounter == this.RunCounter) || this.IsRunning)
+            Thread startedWorker = this.worker;
+            while(((minRunCounter == this.RunCounter) || this.IsRunning) && startedWorker.IsAlive)
                 Thread.Sleep(50);
         }
 
