@@ -82,6 +82,7 @@ namespace ZenveRex.Actions
 			public UInt64 ID;
 			public DateTime StartTime;
 			public UInt32 Interval;
+			public UInt32 MessNr;
 		}
 		#endregion
 
@@ -345,16 +346,8 @@ namespace ZenveRex.Actions
 
 			try
 			{
-				// The safe point is always made before the reset, so the reset can be undone.
-				// Neither happens for the ignore-existing option.
 				progrssState.SetProgressStep("ProgressState_StoreSafePoint");
 				progrssState.ActualProgressStep.NextStep();
-				// Sicherungspunkt erzeugen
-				if (importOptions == ImportAllOptionsWindow.ImportOptions.ResetDatabase)
-				{
-					parent.DataAdapter.CreateSecurityPoint();
-					parent.DataAdapter.ResetDatabase();
-				}
 				progrssState.ActualProgressStep.NextStep();
 				// Testen ob alle nötigen Daten vorliegen...
 				if (ds.Tables.Contains("DataLoggers"))
@@ -381,6 +374,15 @@ namespace ZenveRex.Actions
 				// failure.
 				if (preDatLogMeasTable == null && hyDatLogMeasTable == null)
 					return false;
+
+				// The safe point is always made before the reset, so the reset can be undone.
+				// Neither happens for the ignore-existing option.
+				// Sicherungspunkt erzeugen
+				if (importOptions == ImportAllOptionsWindow.ImportOptions.ResetDatabase)
+				{
+					parent.DataAdapter.CreateSecurityPoint();
+					parent.DataAdapter.ResetDatabase();
+				}
 
 				// albzeitdaten importieren...
 				progrssState.SetProgressStep("ProgressState_ImportLoggers");
@@ -714,9 +716,8 @@ namespace ZenveRex.Actions
 			parent.OnProcessing(new ProcessStateEventArgs(maxStep, actualStep));
 			maxStep++;
 
-			// messNr is one counter across all records, not reset per record. Each stamp is start
-			// + messNr × interval, e.g. start 08:00, interval 60000, messNr 3 gives 08:03. A
-			// second record therefore starts with offset stamps.
+			// messNr counts per record and is kept in each RecordInfo. Each stamp is start
+			// + messNr × interval, e.g. start 08:00, interval 60000, messNr 3 gives 08:03.
 			UInt32 messNr = 0;
 			foreach (DataRow messData in recordTable.Rows)
 			{
@@ -739,9 +740,11 @@ namespace ZenveRex.Actions
 				if (dictRecords.ContainsKey(oldID))
 				{
 					RecordInfo recInfo = dictRecords[oldID];
+					messNr = recInfo.MessNr;
 					DateTime stamp = recInfo.StartTime.AddMilliseconds(messNr * recInfo.Interval);
 					parent.DataAdapter.InsertPreDatLogMeasurement(recInfo.ID, messNr, stamp, preasure, temperature, pulse);
 					messNr++;
+					recInfo.MessNr = messNr;
 				}
 
 			}
