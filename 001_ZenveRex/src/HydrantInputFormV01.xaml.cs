@@ -1052,6 +1052,11 @@ namespace ZenveRex
         private void Button_OK_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             try { 
+                // Both sizes are read from the numeric boxes through LogoWidth and LogoHeight,
+                // which take Value.Value and so expect a number in each box. They are read
+                // before anything is stored.
+                Size logoSize = new Size(LogoWidth, LogoHeight);
+
                 // w400Info als hoechste Prioriaet einen eigenen Logo
                 if (LogoUri == null) {
                     this.ProgramOptions.Settings.HydrantReport.LogoPath = string.Empty;
@@ -1061,9 +1066,7 @@ namespace ZenveRex
                     // to the default no longer reach this report.
                     this.ProgramOptions.Settings.HydrantReport.LogoPath = LogoUri.LocalPath;
                 }
-                // Both sizes are read from the numeric boxes through LogoWidth and LogoHeight,
-                // which take Value.Value and so expect a number in each box.
-                this.ProgramOptions.Settings.HydrantReport.LogoSize = new Size(LogoWidth, LogoHeight);
+                this.ProgramOptions.Settings.HydrantReport.LogoSize = logoSize;
 
                 this.ProgramOptions.Settings.HydrantReport.Info1 = FooterInfo1;
                 this.ProgramOptions.Settings.HydrantReport.Info2 = FooterInfo2;
@@ -1071,13 +1074,13 @@ namespace ZenveRex
                 this.ProgramOptions.Settings.HydrantReport.Company = CompanyName;
 
                 // Setting DialogResult closes the window and returns true from ShowDialog. It
-                // throws when the window was not opened with ShowDialog, and the catch only writes
-                // that to debug output.
+                // throws when the window was not opened with ShowDialog, and the catch shows
+                // that to the user.
                 this.DialogResult = true;
 
 
             } catch (Exception ex) {
-                System.Diagnostics.Debug.WriteLine(ex.ToString());
+                SK.UserMessage.UserMessages.ShowSystemError(ex);
             }
         }
 
