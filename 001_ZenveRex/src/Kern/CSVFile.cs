@@ -130,9 +130,9 @@ namespace ZenveRex.Kern
                     // Unquoting writes back into the stored row, so later reads of this file see
                     // the unquoted cells.
                     values [i] = CSVFile.UnQuoted (values [i]);
-                    // A row with the wrong number of cells stops conversion partway through, but
-                    // the row is still added with the cells filled up to this point. The trailing
-                    // empty line left by a closing CRLF ends up here.
+                    // A row with the wrong number of cells stops conversion partway through, and
+                    // the row is not added. The trailing empty line left by a closing CRLF ends
+                    // up here.
                     if (values.Length != columnNames.Length) {
                         break;
                     }
@@ -194,7 +194,9 @@ namespace ZenveRex.Kern
                 }
                 // The row is added even if no cell was set, for example when an unlisted type
                 // leaves every cell at its default.
-                table.Rows.Add(dataRow);
+                if (values.Length == columnNames.Length) {
+                    table.Rows.Add(dataRow);
+                }
                 node = node.Next;
             }
             return table;
