@@ -79,10 +79,10 @@ namespace ZenveRex
                     tFileName = Path.Combine(tDirectory, Path.GetFileNameWithoutExtension(ProgramInfo.UserProgramOptionPath) + tLfdNr + ".bak");
                     tLfdNr++;
                 }
-                // File.Move throws if the source file does not exist. That exception is raised
-                // inside this catch block, is not caught here, and so propagates out of
-                // Initialize.
-                File.Move(ProgramInfo.UserProgramOptionPath, tFileName);
+                // File.Move throws if the source file does not exist, so the move is only
+                // attempted when the file is present.
+                if (File.Exists(ProgramInfo.UserProgramOptionPath))
+                    File.Move(ProgramInfo.UserProgramOptionPath, tFileName);
 
                 System.Diagnostics.Debug.WriteLine("[Programmeinstellungsdatei] Datei ungültig zu " + tFileName + " umbenannt.");
 
