@@ -918,9 +918,10 @@ namespace ZenveRex
                     {
 
                     }
-                    // Unlike the real-time End handler, this one neither refreshes the logger info
-                    // nor re-evaluates the measurement controls.
+                    // Unlike the real-time End handler, this one does not refresh the logger info,
+                    // but it does re-evaluate the measurement controls.
                     EndRealTimeRecord();
+                    Refresh_RTMC_Enabled();
                     UnlookUser();
                 }
                 else
