@@ -726,11 +726,11 @@ namespace ZenveRex
 
         /// <summary>
         /// Writes the current inputs into the G469 settings object; it does not save them to disk.
-        /// It expects Settings.G469 to be non-null.
+        /// It does nothing when Settings.G469 is null.
         /// </summary>
         private void G496_UpdateProgramSettings()
         {
-            if (ActualG469Test != null)
+            if (ActualG469Test != null && programOptions.Settings.G469 != null)
             {
                 UseAllG469Inputs();
                 programOptions.Settings.G469.Location = ActualG469Test.TestLocation;
