@@ -310,12 +310,15 @@ namespace ZenveRex
                 #region Speichere Daten 
 
                // Speichern der Daten
-                programOptions.Settings.CompanyData.Company1 = this.TextBox_Company.Text;
-                programOptions.Settings.CompanyData.Company2 = this.TextBox_DeviceName.Text;
-                programOptions.Settings.CompanyData.Street = this.TextBox_Street.Text;
-                programOptions.Settings.CompanyData.ZipCode = this.TextBox_ZipCode.Text;
-                programOptions.Settings.CompanyData.Location = this.TextBox_Location.Text;
-                programOptions.Settings.CompanyData.Phone = this.TextBox_Phone.Text;
+                if (programOptions.Settings.CompanyData != null)
+                {
+                    programOptions.Settings.CompanyData.Company1 = this.TextBox_Company.Text;
+                    programOptions.Settings.CompanyData.Company2 = this.TextBox_DeviceName.Text;
+                    programOptions.Settings.CompanyData.Street = this.TextBox_Street.Text;
+                    programOptions.Settings.CompanyData.ZipCode = this.TextBox_ZipCode.Text;
+                    programOptions.Settings.CompanyData.Location = this.TextBox_Location.Text;
+                    programOptions.Settings.CompanyData.Phone = this.TextBox_Phone.Text;
+                }
 
 
                 W400_UpdateProgramSettings();
