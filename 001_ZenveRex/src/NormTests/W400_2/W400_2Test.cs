@@ -913,14 +913,14 @@ namespace ZenveRex.NormTests.W400_2
 
         #region Hauptest PrintStuff
         /// <summary>
-        /// Passes while the taken volume does not exceed the allowed volume; equal values pass. The
-        /// same test decides the tightness result below, so both always agree.
+        /// Passes while the pressure sink flag is set. The tightness result below passes while the
+        /// taken volume does not exceed the allowed volume; equal values pass.
         /// </summary>
         public string MT_Result_PressureSink_Info
         {
             get
             {
-                if (pMT_V_TakenAmount <= pMT_V_Allowed)
+                if (pMT_IsPressureSink)
                 {
                     return MainWindow.MainLanguageManager["Header_W400_MTR_PressureSink_Success"];
                 }
@@ -935,7 +935,7 @@ namespace ZenveRex.NormTests.W400_2
         {
             get
             {
-                if (pMT_V_TakenAmount <= pMT_V_Allowed)
+                if (pMT_IsPressureSink)
                 {
                     return Brushes.DarkGreen;
                 }
