@@ -318,7 +318,7 @@ namespace TELTAVIO.Data.NMEA {
             sb.AppendFormat(ci, "{0:0000.0000},", this.Latitude);
             sb.Append(this.LatitudeOrientation);
             sb.Append(',');
-            sb.AppendFormat(ci, "{0:0000.0000},", this.Longitude);
+            sb.AppendFormat(ci, "{0:00000.0000},", this.Longitude);
             sb.Append(this.LongitudeOrientation);
             sb.Append(',');
             // Quality is an integer, so no culture is needed here.
