@@ -179,10 +179,13 @@ namespace TELTAVIO.Data.V1.Core
 
 			long StartPosition = TableHeader.Length;
 			// Paging shortcut: when the requested offset equals the end of the last page, reading
-			// resumes from the cached position. Header.Count still bounds the loop, so the count
-			// is not reduced by the rows already skipped.
+			// resumes from the cached position. The loop index then starts at that row, so
+			// Header.Count still bounds the rows that are read.
 			if (offset == SelectNative_LastOffset)
+			{
 				StartPosition = SelectNative_LastStart;
+				offset = 0;
+			}
 
 			using (FileStream Stream = new FileStream(Source, FileMode.Open, FileAccess.Read))
 			using (BinaryReader TableReader = new BinaryReader(Stream))
@@ -190,7 +193,7 @@ namespace TELTAVIO.Data.V1.Core
 
 				TableReader.BaseStream.Seek(StartPosition, SeekOrigin.Begin);
 
-				for (uint i = 0; i < Header.Count; ++i)
+				for (uint i = (uint)((StartPosition - TableHeader.Length) / DataLoggerInfoRow.Length); i < Header.Count; ++i)
 				{
 
 					DataLoggerInfoRow Row = new DataLoggerInfoRow();
@@ -217,7 +220,7 @@ namespace TELTAVIO.Data.V1.Core
 						}
 						else
 						{ // Setup
-							--result_index;
+							--offset;
 						}
 
 					}
