@@ -110,8 +110,8 @@ namespace TELTAVIO.Data.V1.Core
 
 					row = new HyDatLogMesurementRow();
 					row.Read(r);
-					// Collects row.ID, not RecordID, although SelectOne matches on RecordID.
-					if (row.IsDeleted == false)	ids.Add(row.ID);
+					// Collects each RecordID once, as SelectOne matches on RecordID.
+					if (row.IsDeleted == false && ids.Contains(row.RecordID) == false)	ids.Add(row.RecordID);
 				}
 			}
 
