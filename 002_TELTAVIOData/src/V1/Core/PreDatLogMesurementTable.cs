@@ -415,13 +415,13 @@ namespace TELTAVIO.Data.V1.Core
                 // filterInterval 60 give inc 6, so rows 0, 6, 12 and so on are kept. A
                 // recordInterval of 0 makes the division yield infinity, and Convert.ToInt32
                 // throws.
-                int inc = Convert.ToInt32(Math.Floor((double)filterInterval / (double)recordInterval));
+                int inc = Math.Max(1, Convert.ToInt32(Math.Floor((double)filterInterval / (double)recordInterval)));
                 List<PreDatLogMesurementRow> nList = new List<PreDatLogMesurementRow>();
                 int cc = 0;
                 foreach (PreDatLogMesurementRow r in result)
                 {
-                    // If inc is 0 or less, cc becomes negative after the first row and never
-                    // returns to zero, so only the first row is kept.
+                    // inc is at least 1, so cc returns to zero after inc rows and every
+                    // inc-th row is kept.
                     if (cc == 0)
                     {
                         nList.Add(r);
