@@ -1045,6 +1045,10 @@ namespace TELTAVIO.Data.V1
 
                 //RecordRow der Datenbank holen.
                 RecordRow recRow = this.RecordTable.SelectOneRecord(id);
+                if (recRow == null)
+                {
+                    return null;
+                }
                 using (DataTable dt = new DataTable())
                 {
                     //Spalteninformation in die Tabelle eintragen.
@@ -1147,6 +1151,7 @@ namespace TELTAVIO.Data.V1
                     row[ColumnName_Record_StartTime] = TELTAVIODateTime.ConvertToDateTime(recRow.StartTime);
                     row[ColumnName_Record_StopTime] = TELTAVIODateTime.ConvertToDateTime(recRow.StopTime);
                     row[ColumnName_Record_Interval] = recRow.Interval;
+                    row[ColumnName_Record_MeasureCount] = GetPreMeasureCount(recRow.ID);
                     row[ColumnName_Record_MeasureInputs] = recRow.MesureInputs;
 
                     //Abhängig vom DeviceTyp.
