@@ -495,7 +495,7 @@ namespace TELTAVIO.Data.V2.Core
         int c = 0;
         foreach (HyDatLogMesurementRow row in rows)
         {
-          if (c == 0)
+          if (c <= 0)
           {
             filterRows.Add(row);
             c = factor;
