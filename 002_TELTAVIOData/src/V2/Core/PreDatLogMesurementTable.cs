@@ -325,7 +325,7 @@ namespace TELTAVIO.Data.V2.Core
 
                 foreach (PreDatLogMesurementRow row in datas)
                 {
-                    if (step == 0)
+                    if (step <= 0)
                     {
                         filterDatas.Add(row);
                         step = steps;
