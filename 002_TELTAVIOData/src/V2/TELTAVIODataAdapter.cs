@@ -429,6 +429,8 @@ namespace TELTAVIO.Data.V2
                 throw new InvalidOperationException("Quellorder wurde nicht definiert.");
             if (!Directory.Exists(Source))
                 throw new InvalidOperationException(string.Format("Der Quellorder \"{0}\" konnte nicht gefunden werden.", Source));
+            if (IsStateConverting || thread_ConvertV1ToV2 != null)
+                throw new InvalidOperationException("Die Konvertierung wird bereits ausgeführt.");
             
             try
             {
@@ -1791,7 +1793,7 @@ namespace TELTAVIO.Data.V2
                 row[ColumnName_HyDatLogGPS_Start_GeoidalSeparation] = gpsRow.StartPosition.GeoidalSeparation;
                 row[ColumnName_HyDatLogGPS_Start_GeoidalSeparationUnit] = gpsRow.StartPosition.GeoidalSeparationUnit;
                 row[ColumnName_HyDatLogGPS_Start_Age] = gpsRow.StartPosition.Age;
-                row[ColumnName_HyDatLogGPS_Start_DGPSRef] = gpsRow.StartPosition.DGPSRef;
+                row[ColumnName_HyDatLogGPS_Start_DGPSRef] = (object)gpsRow.StartPosition.DGPSRef ?? DBNull.Value;
 
                 row[ColumnName_HyDatLogGPS_Stop_UTCTime] = gpsRow.StopPosition.UTCTimeData;
                 row[ColumnName_HyDatLogGPS_Stop_Latitude] = gpsRow.StopPosition.Latitude;
@@ -1812,7 +1814,7 @@ namespace TELTAVIO.Data.V2
                 row[ColumnName_HyDatLogGPS_Stop_GeoidalSeparation] = gpsRow.StopPosition.GeoidalSeparation;
                 row[ColumnName_HyDatLogGPS_Stop_GeoidalSeparationUnit] = gpsRow.StopPosition.GeoidalSeparationUnit;
                 row[ColumnName_HyDatLogGPS_Stop_Age] = gpsRow.StopPosition.Age;
-                row[ColumnName_HyDatLogGPS_Stop_DGPSRef] = gpsRow.StopPosition.DGPSRef;
+                row[ColumnName_HyDatLogGPS_Stop_DGPSRef] = (object)gpsRow.StopPosition.DGPSRef ?? DBNull.Value;
 
                 dt.Rows.Add(row);
             }
@@ -1849,7 +1851,7 @@ namespace TELTAVIO.Data.V2
                 row[ColumnName_HyDatLogGPS_Start_GeoidalSeparation] = gpsRow.StartPosition.GeoidalSeparation;
                 row[ColumnName_HyDatLogGPS_Start_GeoidalSeparationUnit] = gpsRow.StartPosition.GeoidalSeparationUnit;
                 row[ColumnName_HyDatLogGPS_Start_Age] = gpsRow.StartPosition.Age;
-                row[ColumnName_HyDatLogGPS_Start_DGPSRef] = gpsRow.StartPosition.DGPSRef;
+                row[ColumnName_HyDatLogGPS_Start_DGPSRef] = (object)gpsRow.StartPosition.DGPSRef ?? DBNull.Value;
 
                 row[ColumnName_HyDatLogGPS_Stop_UTCTime] = gpsRow.StopPosition.UTCTimeData;
                 row[ColumnName_HyDatLogGPS_Stop_Latitude] = gpsRow.StopPosition.Latitude;
@@ -1870,7 +1872,7 @@ namespace TELTAVIO.Data.V2
                 row[ColumnName_HyDatLogGPS_Stop_GeoidalSeparation] = gpsRow.StopPosition.GeoidalSeparation;
                 row[ColumnName_HyDatLogGPS_Stop_GeoidalSeparationUnit] = gpsRow.StopPosition.GeoidalSeparationUnit;
                 row[ColumnName_HyDatLogGPS_Stop_Age] = gpsRow.StopPosition.Age;
-                row[ColumnName_HyDatLogGPS_Stop_DGPSRef] = gpsRow.StopPosition.DGPSRef;
+                row[ColumnName_HyDatLogGPS_Stop_DGPSRef] = (object)gpsRow.StopPosition.DGPSRef ?? DBNull.Value;
 
                 dt.Rows.Add(row);
             }
@@ -2000,6 +2002,15 @@ namespace TELTAVIO.Data.V2
                     fs.Close();
                 }
 
+                // Zip the database: GPS
+                uri = new Uri("/" + Path.GetFileName(GPSTable.Source), UriKind.Relative);
+                pckPart = package.CreatePart(uri, "text/plain", CompressionOption.Maximum);
+                using (fs = new FileStream(GPSTable.Source, FileMode.Open, FileAccess.Read))
+                {
+                    CopyStream(fs, pckPart.GetStream());
+                    fs.Close();
+                }
+
                 package.Flush();
                 package.Close();
             }
@@ -2040,6 +2051,10 @@ namespace TELTAVIO.Data.V2
             if (File.Exists(HyDatLogMesurementTable.Source))
             {
                 File.Delete(HyDatLogMesurementTable.Source);
+            }
+            if (File.Exists(GPSTable.Source))
+            {
+                File.Delete(GPSTable.Source);
             }
 
             // If the package lacks one of the four parts, GetPart throws after the earlier files
@@ -2086,6 +2101,19 @@ namespace TELTAVIO.Data.V2
                     CopyStream(pckPart.GetStream(), fs);
                     fs.Flush();
                     fs.Close();
+                }
+
+                // Unzip the database: GPS
+                uri = new Uri("/" + Path.GetFileName(GPSTable.Source), UriKind.Relative);
+                if (package.PartExists(uri))
+                {
+                    pckPart = package.GetPart(uri);
+                    using (fs = new FileStream(GPSTable.Source, FileMode.CreateNew, FileAccess.ReadWrite))
+                    {
+                        CopyStream(pckPart.GetStream(), fs);
+                        fs.Flush();
+                        fs.Close();
+                    }
                 }
 
                 package.Close();
@@ -2252,6 +2280,10 @@ namespace TELTAVIO.Data.V2
             if (File.Exists(HyDatLogMesurementTable.Source))
             {
                 File.Delete(HyDatLogMesurementTable.Source);
+            }
+            if (File.Exists(GPSTable.Source))
+            {
+                File.Delete(GPSTable.Source);
             }
 
             this.Close();
@@ -2662,11 +2694,10 @@ namespace TELTAVIO.Data.V2
                                 newBuffer[p].Pulse = oldPreLogMesurement.Pulse;
                                 newBuffer[p].Temperature = oldPreLogMesurement.Temperature;
                                 // The stamp is derived, not copied: the record's start time plus
-                                // Number * Interval milliseconds. For example, Number 3 and
-                                // Interval 10 give the start time plus 30 ms. Number and Interval
-                                // are both uint, so the product is computed in uint before it is
-                                // widened to double.
-                                newBuffer[p].Stamp = lastStartTime.AddMilliseconds(newBuffer[p].Number * lastInterval);
+                                // Number * Interval seconds. For example, Number 3 and
+                                // Interval 10 give the start time plus 30 s. The product is
+                                // computed in double.
+                                newBuffer[p].Stamp = lastStartTime.AddSeconds((double)newBuffer[p].Number * lastInterval);
 
 
                                 ++p;
@@ -2765,9 +2796,9 @@ namespace TELTAVIO.Data.V2
                                 newBuffer[p].Preasure = oldHyLogMesurement.Preasure;
                                 newBuffer[p].Flow = oldHyLogMesurement.Flow;
                                 // The stamp is derived the same way as for PreDatLog rows: the
-                                // record's start time plus Number * Interval milliseconds, with
-                                // the product computed in uint.
-                                newBuffer[p].Stamp = lastStartTime.AddMilliseconds(newBuffer[p].Number * lastInterval);
+                                // record's start time plus Number * Interval seconds, with
+                                // the product computed in double.
+                                newBuffer[p].Stamp = lastStartTime.AddSeconds((double)newBuffer[p].Number * lastInterval);
 
 
                                 ++p;
@@ -2846,6 +2877,11 @@ namespace TELTAVIO.Data.V2
                     {
                         adapter.HyDatLogMesurementTable.Dispose();
                         adapter.HyDatLogMesurementTable = null;
+                    }
+                    if (adapter.GPSTable != null)
+                    {
+                        adapter.GPSTable.Dispose();
+                        adapter.GPSTable = null;
                     }
                     adapter.IsOpen = false;
                     adapter.thread_ConvertV1ToV2 = null;
