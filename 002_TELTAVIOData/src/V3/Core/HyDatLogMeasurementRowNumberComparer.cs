@@ -33,6 +33,7 @@ namespace TELTAVIO.Data.V3.Core
 
 		public int Compare(HyDatLogMesurementRow x, HyDatLogMesurementRow y)
 		{
+			if (x == null && y == null) return 0;
 			switch (SortKind) {
 			
 				case SortKindType.Rise:
