@@ -456,7 +456,7 @@ namespace TELTAVIO.Data.V3.Core
                 int interval = 0;
                 foreach (HyDatLogMesurementRow row in list)
                 {
-                    if (interval == 0)
+                    if (interval <= 0)
                     {
                         lr.Add(row);
                         interval = nextInterval;
