@@ -21,6 +21,7 @@ namespace TELTAVIO.Data.V3.Core {
         public RecordInfoRow() {
             this.RowFlags = 0;
             this.ID = 0;
+            this.LoggerVersion = new Version();
             this.RecordStopInfo = 0;
 
             this.Reserved1 = 0;
