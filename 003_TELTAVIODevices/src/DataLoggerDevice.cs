@@ -1286,7 +1286,7 @@ namespace TELTAVIO.Devices
                             readbyte = buffer.Length;
                         else
                             readbyte = toread;
-                        p_SerialPort.Read(buffer, 0, readbyte);
+                        readbyte = p_SerialPort.Read(buffer, 0, readbyte);
                         toread -= readbyte;
                         ReceivedBuffer.AddRange(buffer, 0, readbyte);
                         readcount += readbyte;
@@ -1323,9 +1323,8 @@ namespace TELTAVIO.Devices
         private volatile bool pIsRunning = false;
 
         /// <summary>
-        /// Parses at most one frame per call, and each DataReceived event triggers one call. If
-        /// several complete frames arrive in one chunk, the later ones stay buffered until more
-        /// data arrives.
+        /// Parses one frame and then calls itself again for the rest of the buffer, so every
+        /// complete frame that arrived in one chunk is processed in the same call.
         /// </summary>
         private static void Run_DataProcessing(object args)
         {
@@ -1431,6 +1430,7 @@ namespace TELTAVIO.Devices
                         // The frame is removed whether parsing succeeded or failed. A corrupt
                         // frame is therefore dropped once and cannot block the buffer.
                         device.ReceivedBuffer.RemoveAt(0, cmdcodesize);
+                        Run_DataProcessing(device);
                     }//Ende if (device.ReceivedBuffer.Count >= cmdcodesize)
                 }//Ende if (device.ReceivedBuffer.Count >= MinimumCmdBytes)
             }
