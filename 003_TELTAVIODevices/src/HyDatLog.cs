@@ -663,12 +663,13 @@ namespace TELTAVIO.Devices
             byte[] rBuffer = new byte[4];
             uint measuringCount = 0;
             OperationCodeID cmd = HyDatlogConst.OperationCode.GetCurrentRecordFirstMeasurementData;
+            int errorsCounter = 4;
 
             TELTAVIODateTime recordStartTime = TELTAVIODateTime.ConvertToTELTAVIODateTime(startTime);
             
             // Same packet layout and timestamp rule as ReadMeasurements. However, the query
-            // carries no record index, no progress is reported, and an empty packet is not
-            // counted. The loop ends only when currentMeasureCount samples are read or an
+            // carries no record index and no progress is reported. An empty packet uses up one of
+            // four tries. The loop ends only when currentMeasureCount samples are read or an
             // exception is thrown.
             while (list.Count < currentMeasureCount)
             {
@@ -701,6 +702,14 @@ namespace TELTAVIO.Devices
                 cmd = HyDatlogConst.OperationCode.GetCurrentRecordNextMeasurementData;
 
                 byte[] buffer = (byte[])response.Data;
+                if (buffer.Length == 0)
+                {
+                    errorsCounter--;
+                    if (errorsCounter <= 0)
+                    {
+                        throw new DownloadMeasurementException(DeviceTypeName, this.FirmwareVersion, "Die Messungen konnten nicht komplet heruntergeladen werden.");
+                    }
+                }
                 
                 if ((buffer.Length - 6) % 8 != 0) System.Diagnostics.Debug.WriteLine("[HyDatLog.ReadMeasurements] Die Paketlänge ist nicht gerade. Länge=" + buffer.Length);
 
