@@ -2621,7 +2621,7 @@ namespace TELTAVIO.Devices
 
             // mIndex stops at 4 because A, B, C and D have only five rows. Measures has six, so
             // mIndex + 1 can still be read.
-            while ((mIndex < 4) && (matrix.Measures[tIndex, mIndex + 1] < rawTemperature))
+            while ((mIndex < 4) && (matrix.Measures[mIndex + 1, tIndex] < rawTemperature))
                 mIndex++;
 
             float ltMeasureVal = matrix.Measures[mIndex, tIndex];
@@ -2677,7 +2677,7 @@ namespace TELTAVIO.Devices
                 while ((tIndex < 5) && (matrix.TemperatureRef[tIndex, 0] < preassureFilled))
                     tIndex++;
 
-            while ((mIndex < 4) && (matrix.Measures[tIndex, mIndex + 1] < rawTemperature))
+            while ((mIndex < 4) && (matrix.Measures[mIndex + 1, tIndex] < rawTemperature))
                 mIndex++;
 
             float ltMeasureVal = matrix.Measures[mIndex, tIndex];
@@ -3275,9 +3275,9 @@ namespace TELTAVIO.Devices
                             }
 
                             int offset = 0;
-                            // This check uses a strict "<", so the last row of a package that
-                            // exactly fills it is not parsed.
-                            while (offset + 8 < packageData.Length)
+                            // Every whole row is parsed, including the last row of a package
+                            // that exactly fills it.
+                            while (offset + 8 <= packageData.Length)
                             {
                                 rawPreasure.Add(TELTAVIOConverter.DecodeUInt32(packageData, offset));
 
@@ -3307,7 +3307,7 @@ namespace TELTAVIO.Devices
                             }
 
                             int offset = 0;
-                            while (offset + 12 < packageData.Length)
+                            while (offset + 12 <= packageData.Length)
                             {
                                 rawPreasure.Add(TELTAVIOConverter.DecodeUInt32(packageData, offset));
                                 float preasure = TELTAVIOConverter.DecodeHyDatLogSingle(packageData, offset);
