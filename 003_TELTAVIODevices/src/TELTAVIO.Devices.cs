@@ -176,16 +176,16 @@ namespace TELTAVIO.Devices
         {
             get
             {
-                // Index 0 returns the pressure and index 1 the flow; any other index throws, even
-                // when turbidity or conductivity are set.
-                switch (index)
+                // The index counts only the channels that carry a value, in the order pressure,
+                // flow, turbidity, conductivity; an index from ValueCount upwards throws.
+                float?[] values = { this.Preasure, this.Flow, this.Turbidity, this.Conductivity };
+                int position = -1;
+                for (int i = 0; i < values.Length; i++)
                 {
-                    case 0: return this.Preasure;
-                    case 1: return this.Flow;
-                    // The returned object is the nullable float boxed, so a missing value comes
-                    // back as null.
-                    default: throw new ArgumentOutOfRangeException("HyDatLogMeasurement[index]", index, "Für Index muß ein Wert aus {0=Druck, 1=Durchfluß} übergeben werden.");
+                    if (values[i].HasValue && ++position == index)
+                        return values[i];
                 }
+                throw new ArgumentOutOfRangeException("HyDatLogMeasurement[index]", index, "Für Index muß ein Wert kleiner als ValueCount übergeben werden.");
             }
         }
 
@@ -689,7 +689,7 @@ namespace TELTAVIO.Devices
                 dataLength = d[offset + 3];
 
             // Daten
-            if (d[0] == 0x15)
+            if (d[offset] == 0x15)
             {
                 // Ein nicht dekodierbares Anwort mit dem Befehlscode 0x15
                 // ist vom Datenlogger angekommen.
@@ -797,10 +797,10 @@ namespace TELTAVIO.Devices
                     byte[] buffer = new byte[4];
                     // The 4 payload bytes are put back into little-endian order for BitConverter.
                     // The wire bytes 00 00 3F 80 become 00 00 80 3F, which is 1.0f.
-                    buffer[0] = d[5];
-                    buffer[1] = d[4];
-                    buffer[2] = d[7];
-                    buffer[3] = d[6];
+                    buffer[0] = d[offset + 5];
+                    buffer[1] = d[offset + 4];
+                    buffer[2] = d[offset + 7];
+                    buffer[3] = d[offset + 6];
                     this.Data = BitConverter.ToSingle(buffer, 0);
                 }
                 else
