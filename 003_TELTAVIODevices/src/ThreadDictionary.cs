@@ -58,8 +58,10 @@ namespace TELTAVIO.Devices {
       /// <returns>true if the <see cref="IDictionary`2"/> contains an Element with the specified key; otherwise, false.</returns>
       /// <exception cref="ArgumentNullException"><paramref name="key"/> is null.</exception>
       public bool ContainsKey(TKey key) {
-         // This read does not take the lock, so it can run at the same time as a write.
-         return d.ContainsKey(key);
+         // This read takes the lock, so it cannot run at the same time as a write.
+         lock(syncRoot) {	// Enter synchronization block
+            return d.ContainsKey(key);
+         } // Exit synchronization block
       }
 
       #region ICollection<TKey> Members
@@ -115,9 +117,11 @@ namespace TELTAVIO.Devices {
       /// <summary> Gets or sets the <typeparamref name="TValue"/> with the specified key.</summary>
       public TValue this[TKey key] {
          get {
-            // The getter reads without the lock and throws KeyNotFoundException for a missing key;
+            // The getter reads under the lock and throws KeyNotFoundException for a missing key;
             // TryGetValue reads under the lock.
-            return d[key];
+            lock(syncRoot) {	// Enter synchronization block
+               return d[key];
+            } // Exit synchronization block
          }
 
          set {
@@ -153,8 +157,10 @@ namespace TELTAVIO.Devices {
       /// <param name="item">The <see cref="KeyValuePair`2"/> value structure to locate in the <see cref="ICollection`1"/>.</param>
       /// <returns>true if <paramref name="item"/> is found in the <see cref="ICollection`1"/>; otherwise, false.</returns>
       public bool Contains(KeyValuePair<TKey, TValue> item) {
-         // Contains compares both the key and the value, and runs without the lock.
-         return ((ICollection<KeyValuePair<TKey, TValue>>)d).Contains(item);
+         // Contains compares both the key and the value, and runs under the lock.
+         lock(syncRoot) {	// Enter synchronization block
+            return ((ICollection<KeyValuePair<TKey, TValue>>)d).Contains(item);
+         } // Exit synchronization block
       }
 
       /// <summary> Copies the elements of the <see cref="ICollection`1"/> to an <see cref="Array"/>, starting at a specific <see cref="Array"/> index.</summary>
