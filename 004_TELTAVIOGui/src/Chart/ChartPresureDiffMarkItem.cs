@@ -29,6 +29,7 @@ namespace TELTAVIO.Gui.Chart
             // New properties must be added here, or clones silently fall back to defaults.
             cloned.AxisReference = this.AxisReference;
             cloned.Position = this.Position;
+            cloned.Time = this.Time;
             cloned.IsStartMark = this.IsStartMark;
 
             return cloned;
