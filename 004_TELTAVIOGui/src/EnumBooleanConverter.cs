@@ -28,8 +28,8 @@ namespace TELTAVIO.Gui {
             bool useValue = (bool)value;
             string targetValue = parameter.ToString();
 
-            // Only a checked option gives a value. An unchecked one returns null, so the source is
-            // not moved away from the option just selected.
+            // Only a checked option gives a value. An unchecked one returns Binding.DoNothing, so
+            // the source is not moved away from the option just selected.
             if (useValue) {
                 // For a bool target, the parameter text is read as a bool and true is returned
                 // when it equals the checked state.
@@ -41,7 +41,7 @@ namespace TELTAVIO.Gui {
                 return returnValue;
             }
             else {
-                return null;
+                return Binding.DoNothing;
             }
         }
 
