@@ -428,8 +428,9 @@ namespace TELTAVIO.Gui
                 TimeSpan chartTimeSpan;
                 double xAxiChartMax;
 
-                chartTimeSpan = GreatestStopTime.Value - SmallestStartTime.Value;
-                chartTimeSpan = GreatestStopTime.Value - SmallestStartTime.Value;
+                chartTimeSpan = TimeSpan.Zero;
+                if (GreatestStopTime.HasValue && SmallestStartTime.HasValue)
+                    chartTimeSpan = GreatestStopTime.Value - SmallestStartTime.Value;
 
                 // Anzeigebereich optimieren
                 if (chartTimeSpan.TotalMinutes < 1)
