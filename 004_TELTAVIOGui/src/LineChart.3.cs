@@ -247,10 +247,10 @@ namespace TELTAVIO.Gui
                                 _DateTimeChanged = true;
                                 _LinesChanged = true;
                             }
-                            else if (_m.Flow >= GreatestFlow)
+                            else if (ConvertFlowForChart(Convert.ToDouble(_m.Flow.Value)) >= GreatestFlow)
                             {
                                 _LinesChanged = true;
-                                GreatestFlow = (double?)_m.Flow;
+                                GreatestFlow = ConvertFlowForChart(Convert.ToDouble(_m.Flow.Value));
                             }
                         }
 
@@ -314,10 +314,10 @@ namespace TELTAVIO.Gui
                                 _DateTimeChanged = true;
                                 _LinesChanged = true;
                             }
-                            else if (_m.Flow >= GreatestFlow)
+                            else if (ConvertFlowForChart(Convert.ToDouble(_m.Flow.Value)) >= GreatestFlow)
                             {
                                 _LinesChanged = true;
-                                GreatestFlow = (double?)_m.Flow;
+                                GreatestFlow = ConvertFlowForChart(Convert.ToDouble(_m.Flow.Value));
                             }
                         }
 
@@ -335,7 +335,13 @@ namespace TELTAVIO.Gui
             }
             else
             {//時間範圍沒改變者，在 CompileRealTimeData() 中會作線的加資料和數值範圍管理
+                // Any value range moved by the incremental add calls for a full redraw.
+                double?[] _ranges = GetValueRanges();
                 OnlineCompileRealTimeData(measure);
+                if (!_ranges.SequenceEqual(GetValueRanges()))
+                {
+                    _LinesChanged = true;
+                }
                 Debug.WriteLine("EZM OnlineCompileRealTimeData(measure)");
             }
 
@@ -664,6 +670,25 @@ namespace TELTAVIO.Gui
 
             #endregion
         }//void OnlineCompileRealTimeData
+
+        private double?[] GetValueRanges()
+        {
+            return new double?[] { SmallestPreasure, GreatestPreasure, SmallestTemperature, GreatestTemperature,
+                SmallestPulse, GreatestPulse, SmallestFlow, GreatestFlow, SmallestTurbidity, GreatestTurbidity,
+                SmallestConductivity, GreatestConductivity };
+        }
+
+        private double ConvertFlowForChart(double value)
+        {
+            switch (FlowValueConverter.Unit)
+            {
+                case FlowUnit.LiterPerSecond:
+                    return FlowValueConverter.ConvertCubicMeterPerHourToLiterPerSecond(value);
+                case FlowUnit.LiterPerMinute:
+                    return FlowValueConverter.ConvertCubicMeterPerHourToLiterPerMinute(value);
+            }
+            return value;
+        }
 
         #endregion
     }//class
