@@ -209,33 +209,33 @@ namespace TELTAVIO.Gui
             }
             else
             {
-                // Negative values are rounded with Ceiling, so they move toward zero. -12345 gives
-                // -12000, and -2.5 gives -1 after the +1. Values between -1 and 0 have 1
+                // Negative values are rounded away from zero. -12345 gives -13000, and -2.5
+                // gives -3 after the -1. Values between -1 and 0 have 1
                 // subtracted: -0.5 gives -1.5.
                 if (v <= -10000.0)
                 {
                     v /= 1000.0;
-                    v = System.Math.Ceiling(v);
+                    v = System.Math.Floor(v);
                     v *= 1000;
                 }
                 else
                     if (v <= -1000.0)
                     {
                         v /= 100.0;
-                        v = System.Math.Ceiling(v);
+                        v = System.Math.Floor(v);
                         v *= 100;
                     }
                     else
                         if (v <= -100.0)
                         {
                             v /= 10.0;
-                            v = System.Math.Ceiling(v);
+                            v = System.Math.Floor(v);
                             v *= 10;
                         }
                         else
                             if (v <= -1.0)
                             {
-                                v = System.Math.Ceiling(v) + 1;
+                                v = System.Math.Ceiling(v) - 1;
                             }
                             else
                             {
@@ -298,6 +298,11 @@ namespace TELTAVIO.Gui
                     while (downScaleMin > smallestValue)
                     {
                         downScaleMin -= s;
+                        downScalePosition++;
+                    }
+                    while (downScaleMax < greatestValue)
+                    {
+                        downScaleMax += s;
                         downScalePosition++;
                     }
                     axis.Minimum = downScaleMin;
