@@ -558,7 +558,7 @@ namespace TELTAVIO.Gui
 			// Greatest Preasure value
 			if (this.GreatestPreasure != null)
 			{
-				this.PreasureMaximum = (string)preasureConverter.Convert((PreasureValueConverter.ConvertMilliBarToBar(this.GreatestPreasure.Value)), typeof(string), null, null);
+				this.PreasureMaximum = (string)preasureConverter.Convert((ToBar(this.GreatestPreasure.Value)), typeof(string), null, null);
 			}
 			else
 			{
@@ -570,7 +570,7 @@ namespace TELTAVIO.Gui
 			// Smallest Preasure value
 			if (this.SmallestPreasure != null)
 			{
-				this.PreasureMinimum = (string)preasureConverter.Convert((PreasureValueConverter.ConvertMilliBarToBar(this.SmallestPreasure.Value)), typeof(string), null, null);
+				this.PreasureMinimum = (string)preasureConverter.Convert((ToBar(this.SmallestPreasure.Value)), typeof(string), null, null);
 			}
 			else
 			{
@@ -582,7 +582,7 @@ namespace TELTAVIO.Gui
 			{
 				// The difference is taken before conversion, on the same scale as the two
 				// extremes.
-				this.PreasureDiff = (string)preasureConverter.Convert((PreasureValueConverter.ConvertMilliBarToBar(this.GreatestPreasure.Value - this.SmallestPreasure.Value)), typeof(string), null, null);
+				this.PreasureDiff = (string)preasureConverter.Convert((ToBar(this.GreatestPreasure.Value - this.SmallestPreasure.Value)), typeof(string), null, null);
 			}
 			else
 			{
@@ -616,7 +616,7 @@ namespace TELTAVIO.Gui
 			// Smallest Flow value
 			if (this.SmallestFlow != null)
 			{
-				this.FlowMinimum = (string)flowConveter.Convert((FlowValueConverter.ConvertLiterPerMinuteToCubicMeterPerHour(this.SmallestFlow.Value)), typeof(string), null, null);
+				this.FlowMinimum = (string)flowConveter.Convert((ToCubicMeterPerHour(this.SmallestFlow.Value)), typeof(string), null, null);
 			}
 			else
 			{
@@ -626,7 +626,7 @@ namespace TELTAVIO.Gui
 			// Greatest Flow value
 			if (this.GreatestFlow != null)
 			{
-				this.FlowMaximum = (string)flowConveter.Convert((FlowValueConverter.ConvertLiterPerMinuteToCubicMeterPerHour(this.GreatestFlow.Value)), typeof(string), null, null);
+				this.FlowMaximum = (string)flowConveter.Convert((ToCubicMeterPerHour(this.GreatestFlow.Value)), typeof(string), null, null);
 			}
 			else
 			{
@@ -715,6 +715,24 @@ namespace TELTAVIO.Gui
 			// This reads the property just assigned, so the two flags always come out as
 			// opposites.
 			this.IsPreDatLogChart = !IsHyDatLogChart;
+		}
+
+		private static double ToBar(double preasure)
+		{
+			return PreasureValueConverter.Unit == PreasureUnit.MilliBar ? PreasureValueConverter.ConvertMilliBarToBar(preasure) : preasure;
+		}
+
+		private static double ToCubicMeterPerHour(double flow)
+		{
+			switch (FlowValueConverter.Unit)
+			{
+				case FlowUnit.LiterPerSecond:
+					return FlowValueConverter.ConvertLiterPerSecondToCubicMeterPerHour(flow);
+				case FlowUnit.LiterPerMinute:
+					return FlowValueConverter.ConvertLiterPerMinuteToCubicMeterPerHour(flow);
+				default:
+					return flow;
+			}
 		}
 
 		#region Time Drage and Drop
