@@ -314,6 +314,10 @@ namespace PELBEZA.ColorPicker
                 {
                     ColorConverter colorConverter = new ColorConverter();
                     Color newColor = (Color)colorConverter.ConvertFrom(currentTextBox.Text);
+                    if (currentTextBox == this.textBoxHtmlColor)
+                    {
+                        newColor.A = this.hsvColorPicker.SelectedRGBColor.A;
+                    }
 
                     if (!newColor.Equals(this.hsvColorPicker.SelectedRGBColor))
                     {
