@@ -38,10 +38,9 @@ namespace PELBEZA.ProgressInterface {
 		public double ActualStatePercent {
 			get {
 				if (ActualProgressStep != null)
-					return (100.0 / ProgressStepMaximum) * (ActualProgressStepNumber + (ActualProgressStep.ActualStatePercent / 100.0));
-				// With no valid step the maximum is -1, so this yields a negative or meaningless
-				// percentage rather than zero.
-				return (100.0 / ProgressStepMaximum) * ActualProgressStepNumber;
+					return (100.0 / (ProgressStepMaximum + 1.0)) * (ActualProgressStepNumber + (ActualProgressStep.ActualStatePercent / 100.0));
+				// With no valid step there is no progress to report, so this yields zero.
+				return 0.0;
 			}
 		}
 
@@ -64,7 +63,7 @@ namespace PELBEZA.ProgressInterface {
 		public bool IsFinish {
 			// Compares two doubles built from integers, so equality is exact; finished means the
 			// last step is selected, not completed.
-			get { return ActualProgressStepNumber == ProgressStepMaximum; }
+			get { return ActualProgressStepNumber >= 0 && ActualProgressStepNumber == ProgressStepMaximum; }
 		}
 
 		public string InfoMessage {
