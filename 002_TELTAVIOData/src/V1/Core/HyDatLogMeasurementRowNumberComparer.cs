@@ -38,6 +38,7 @@ namespace TELTAVIO.Data.V1.Core
 
         public int Compare(HyDatLogMesurementRow x, HyDatLogMesurementRow y)
         {
+            if (x == null && y == null) return 0;
             switch (this.SortKind)
             {
                 case SortKindType.Rise: // Aufsteigend (Gestartet)

@@ -71,7 +71,9 @@ namespace TELTAVIO.Data.V1.Core
         public int Compare(PreDatLogMesurementRow x, PreDatLogMesurementRow y)
         {
             // Null rows sort before all others when ascending and after all others when
-            // descending.
+            // descending; two nulls are equal.
+            if (x == null && y == null)
+                return 0;
             switch (SortKind)
             {
                 case SortKindType.Rise:

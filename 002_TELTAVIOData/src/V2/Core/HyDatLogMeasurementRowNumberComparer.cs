@@ -39,10 +39,11 @@ namespace TELTAVIO.Data.V2.Core
 
         /// <summary>
         /// Orders rows by Number. A null argument x sorts first in Rise mode and last in Descending
-        /// mode. Two nulls return -1 or 1, not 0. An unknown SortKind treats every pair as equal.
+        /// mode. Two nulls are equal. An unknown SortKind treats every pair as equal.
         /// </summary>
         public  Int32 Compare(HyDatLogMesurementRow x, HyDatLogMesurementRow y)
         {
+            if (x == null && y == null) { return 0; }
             switch (SortKind)
             {
                 case SortKindType.Rise:

@@ -28,13 +28,13 @@ namespace TELTAVIO.Data.V2.Core
         }
         public int Compare(PreDatLogMesurementRow x, PreDatLogMesurementRow y)
         {
+            if (x == null && y == null) return 0;
             switch (this.SortKind)
             {
                 case SortKindType.Rise:
 
                     // In ascending order a null entry sorts first, and in descending order it
-                    // sorts last. Two null entries are never reported as equal, because x is
-                    // checked first.
+                    // sorts last. Two null entries are equal.
                     if (x == null) return -1;
                     if (y == null) return 1;
                     if (x.Number == y.Number) return 0;

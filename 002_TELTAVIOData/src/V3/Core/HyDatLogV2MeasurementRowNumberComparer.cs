@@ -61,6 +61,7 @@ namespace TELTAVIO.Data.V3.Core
         /// <returns></returns>
         public int Compare(HyDatLogV2MesurementRow x, HyDatLogV2MesurementRow y)
         {
+            if (x == null && y == null) { return 0; }
             switch (this.SortKind)
             {
                 case SortKindType.Rise:
