@@ -503,14 +503,14 @@ namespace TELTAVIO.Data.V3.Core
             {
                 // Thinning keeps every n-th row, where n = floor(filterInterval / recordInterval).
                 // For example, a 60 s filter over a 10 s record keeps every 6th row. If
-                // filterInterval is smaller than recordInterval, n is 0 and only the first row is
-                // kept. A recordInterval of 0 gives a non-finite quotient, which Convert rejects.
+                // filterInterval is smaller than recordInterval, n is 0 and every row is kept.
+                // A recordInterval of 0 gives a non-finite quotient, which Convert rejects.
                 int filterCounter = System.Convert.ToInt32(Math.Floor(System.Convert.ToDouble(filterInterval) / System.Convert.ToDouble(recordInterval)));
                 List<HyDatLogV2MesurementRow> filtered = new List<HyDatLogV2MesurementRow>();
                 int filter = 0;
                 foreach (HyDatLogV2MesurementRow temp in rows)
                 {
-                    if (filter == 0)
+                    if (filter <= 0)
                     {
                         filtered.Add(temp);
                         filter = filterCounter;
