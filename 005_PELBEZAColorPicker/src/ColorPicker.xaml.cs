@@ -286,6 +286,10 @@ namespace PELBEZA.ColorPicker
                     // eight-digit form with alpha in the WPF box; unparsable text throws and ends
                     // in the message box.
                     Color newColor = (Color)colorConverter.ConvertFrom(currentTextBox.Text);
+                    if (currentTextBox == this.textBoxHtmlColor)
+                    {
+                        newColor.A = this.hsvColorPicker.SelectedRGBColor.A;
+                    }
 
                     if (!newColor.Equals(this.hsvColorPicker.SelectedRGBColor))
                     {
