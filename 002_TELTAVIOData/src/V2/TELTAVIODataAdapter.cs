@@ -986,6 +986,10 @@ namespace TELTAVIO.Data.V2
             DataRow row = null;
 
             RecordRow recRow = this.RecordTable.SelectOneRecord(id);
+            if (recRow == null)
+            {
+                return null;
+            }
             using (DataTable dt = new DataTable())
             {
                 InitRecordColums(dt);
