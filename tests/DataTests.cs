@@ -183,6 +183,7 @@ namespace LOGControl.Tests
             Assert.Equal((ushort?)12, start.DGPSRef);
             Assert.Null(stop.DGPSRef);
             Assert.Equal(5130.2234f, stop.Latitude);
+            Assert.Equal("00712.5678", start.ToString().Split(',')[4]);
 
             // export all, then import the row onto another record
             DataTable dt = Fill(t => db.FillGPGGAData(t));

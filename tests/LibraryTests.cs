@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using TELTAVIO.Devices;
 using Xunit;
+using ZenveRex.ProgressStates;
 
 namespace LOGControl.Tests
 {
@@ -29,6 +31,20 @@ namespace LOGControl.Tests
             ValidatingLogger logger = new ValidatingLogger();
             frame[8] ^= 0xFF;
             Assert.Throws<InvalidCheckSumException>(() => logger.Validate(Decode(frame), PreDatlogConst.OperationCode.GetDescription));
+        }
+    }
+
+    public class ProgressTests
+    {
+        [Fact]
+        public void ProgressRunsFromHalfToWholeOverTwoSteps()
+        {
+            DefaultProgrssState state = new DefaultProgrssState();
+            state.Init(new KeyValuePair<string, double>("Laden", 1), new KeyValuePair<string, double>("Speichern", 1));
+            state.ActualProgressStep.NextStep();
+            Assert.Equal(50.0, state.ActualStatePercent);
+            state.ActualProgressStep.NextStep();
+            Assert.Equal(100.0, state.ActualStatePercent);
         }
     }
 }
