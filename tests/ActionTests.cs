@@ -12,7 +12,7 @@ using ZenveRex.Actions;
 namespace LOGControl.Tests
 {
     /// <summary>
-    /// The program's actions (001_ZenveRex/src/Actions, compiled by link) driven as MainWindow drives
+    /// The program's actions (ZenveRex/src/Actions, compiled by link) driven as MainWindow drives
     /// them: properties set, Start, wait for EndProcessing, then IsSuccess/LastException/results,
     /// against the logger stand-in and a V3 data folder in a temp directory.
     /// </summary>

@@ -1,5 +1,5 @@
 // Stand-in for the outside library SK.Controls.TextBox.DNF4, written from its callers in
-// 001_ZenveRex and 004_TELTAVIOGui: a text box whose text is a date and time, held as DateTime? Value.
+// ZenveRex and TELTAVIO.Gui: a text box whose text is a date and time, held as DateTime? Value.
 using System;
 using System.Globalization;
 using System.Windows;

@@ -1,5 +1,5 @@
 // Stand-in for the outside library SK.Controls.TextBox.DNF4, written from its callers in
-// 001_ZenveRex and 004_TELTAVIOGui: a text box whose text is a number, held as double? Value.
+// ZenveRex and TELTAVIO.Gui: a text box whose text is a number, held as double? Value.
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;

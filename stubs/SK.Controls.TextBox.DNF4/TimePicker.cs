@@ -1,5 +1,5 @@
 // Stand-in for the outside library SK.Controls.TextBox.DNF4, written from its callers in
-// 001_ZenveRex: a text box whose text is a time of day, read and set as DateTime? SelectedTime.
+// ZenveRex: a text box whose text is a time of day, read and set as DateTime? SelectedTime.
 using System;
 using System.Globalization;
 

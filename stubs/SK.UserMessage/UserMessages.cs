@@ -1,5 +1,5 @@
-// Stand-in for the outside library SK.UserMessage, written from its callers in 001_ZenveRex and
-// 004_TELTAVIOGui: WPF message boxes for information, questions, input and system errors, and an
+// Stand-in for the outside library SK.UserMessage, written from its callers in ZenveRex and
+// TELTAVIO.Gui: WPF message boxes for information, questions, input and system errors, and an
 // error log file that keeps only the last MaximumLogs entries. Built without WPF (net10.0, for the
 // action files that the tests compile by link) it holds the error log alone.
 using System;

@@ -1,5 +1,5 @@
-// Stand-in for the outside library TLM, written from its callers in 001_ZenveRex and
-// 004_TELTAVIOGui: the texts of the program in several languages, read from one language file.
+// Stand-in for the outside library TLM, written from its callers in ZenveRex and
+// TELTAVIO.Gui: the texts of the program in several languages, read from one language file.
 //
 // Language file format (UTF-8 text, one entry per line):
 //   [de-DE] Deutsch          starts the section of a culture: ISO name, then the name shown to the user
