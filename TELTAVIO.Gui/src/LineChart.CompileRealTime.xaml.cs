@@ -737,13 +737,13 @@ namespace TELTAVIO.Gui
 
 		#region Time Drage and Drop
 		/// <summary>
-		/// The flag is backed by the field bm. It can only be switched on from outside, through
-		/// EnabledTimeDrageAndDrop.
+		/// The flag is backed by the field pIsTimeDrageAndDropEnabled. It can only be switched on
+		/// from outside, through EnabledTimeDrageAndDrop.
 		/// </summary>
 		public bool IsTimeDrageAndDropEnabled
 		{
-			get { return this.bm; }
-			private set { this.bm = value; }
+			get { return this.pIsTimeDrageAndDropEnabled; }
+			private set { this.pIsTimeDrageAndDropEnabled = value; }
 		}
 
 		public void EnabledTimeDrageAndDrop()

@@ -336,14 +336,14 @@ namespace TELTAVIO.Gui
 
         protected ChartMarkItem SelectedPresureDiffMarkBegin
         {
-            get { return bi; }
-            set { bi = value; }
+            get { return pSelectedPresureDiffMarkBegin; }
+            set { pSelectedPresureDiffMarkBegin = value; }
         }
 
         protected ChartMarkItem SelectedPresureDiffMarkEnd
         {
-            get { return bj; }
-            set { bj = value; }
+            get { return pSelectedPresureDiffMarkEnd; }
+            set { pSelectedPresureDiffMarkEnd = value; }
         }
 
         /// <summary>
@@ -444,8 +444,8 @@ namespace TELTAVIO.Gui
 
         private double? SelectedPreasureDiffStartValue
         {
-            get { return bk; }
-            set { bk = value; }
+            get { return pSelectedPreasureDiffStartValue; }
+            set { pSelectedPreasureDiffStartValue = value; }
         }
 
         public DateTime? MouseOverXAxisDateTime

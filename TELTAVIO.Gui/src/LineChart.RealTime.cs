@@ -120,11 +120,11 @@ namespace TELTAVIO.Gui
         {
             get
             {
-                return bl;
+                return pRealTimeDataSource;
             }
             private set
             {
-                bl = value;
+                pRealTimeDataSource = value;
             }
         }
 

@@ -73,30 +73,30 @@ namespace TELTAVIO.Gui
         private DateTime? pRTM_StartTime = null;
 
         // Backing fields of the events and properties in the other parts of this class.
-        private EventHandler aj;
-        private ChartAxis ap;
-        private ChartAxis aq;
-        private ChartAxis ar;
-        private Dictionary<UInt64, RecordLineState> at;
-        private ObservableCollection<ChartMarkItem> au;
-        private ObservableCollection<LineChartData> av;
-        private Dictionary<UInt64, DataTable> aw;
-        private DateTime? ax;
-        private DateTime? ay;
-        private double? az;
-        private double? ba;
-        private double? bb;
-        private double? bc;
-        private double? bd;
-        private double? be;
-        private double? bf;
-        private double? bg;
-        private uint? bh;
-        private ChartMarkItem bi;
-        private ChartMarkItem bj;
-        private double? bk;
-        private LinkedList<DataLoggerMeasurement> bl;
-        private bool bm;
+        private EventHandler pCloseDiagramm;
+        private ChartAxis pTimeAxis;
+        private ChartAxis pYAxisPercent;
+        private ChartAxis pPrimaryYAxis;
+        private Dictionary<UInt64, RecordLineState> pRecordLineEnabledStates;
+        private ObservableCollection<ChartMarkItem> pMarkItems;
+        private ObservableCollection<LineChartData> pLineItems;
+        private Dictionary<UInt64, DataTable> pMeasurementTables;
+        private DateTime? pSmallestStartTime;
+        private DateTime? pGreatestStopTime;
+        private double? pSmallestPreasure;
+        private double? pGreatestPreasure;
+        private double? pSmallestPulse;
+        private double? pGreatestPulse;
+        private double? pSmallestTurbidity;
+        private double? pGreatestTurbidity;
+        private double? pSmallestConductivity;
+        private double? pGreatestConductivity;
+        private uint? pSmallestInterval;
+        private ChartMarkItem pSelectedPresureDiffMarkBegin;
+        private ChartMarkItem pSelectedPresureDiffMarkEnd;
+        private double? pSelectedPreasureDiffStartValue;
+        private LinkedList<DataLoggerMeasurement> pRealTimeDataSource;
+        private bool pIsTimeDrageAndDropEnabled;
         #endregion
 
         #region Constructors

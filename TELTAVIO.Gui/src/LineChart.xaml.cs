@@ -21,11 +21,11 @@ namespace TELTAVIO.Gui
                 // Both this and the public CloseDiagramm event route their handlers into the same
                 // delegate field, so OnCloseDiagramm reaches every subscriber regardless of which
                 // event was used.
-                this.aj += value;
+                this.pCloseDiagramm += value;
             }
             remove
             {
-                this.aj -= value;
+                this.pCloseDiagramm -= value;
             }
         }
         public event EventHandler CloseDiagramm
@@ -43,7 +43,7 @@ namespace TELTAVIO.Gui
         {
             // The delegate is copied to a local first so a handler removed on another thread
             // between the null check and the call cannot cause a NullReferenceException.
-            EventHandler handler = this.aj;
+            EventHandler handler = this.pCloseDiagramm;
             if (handler != null)
             {
                 handler(this, args);
@@ -455,8 +455,8 @@ namespace TELTAVIO.Gui
 
         protected ChartAxis TimeAxis
         {
-            get { return this.ap; }
-            private set { this.ap = value; }
+            get { return this.pTimeAxis; }
+            private set { this.pTimeAxis = value; }
         }
         protected ChartAxis PreasureAxis
         {
@@ -490,13 +490,13 @@ namespace TELTAVIO.Gui
         }
         protected ChartAxis YAxisPercent
         {
-            get { return this.aq; }
-            private set { this.aq = value; }
+            get { return this.pYAxisPercent; }
+            private set { this.pYAxisPercent = value; }
         }
         protected ChartAxis PrimaryYAxis
         {
-            get { return this.ar; }
-            private set { this.ar = value; }
+            get { return this.pPrimaryYAxis; }
+            private set { this.pPrimaryYAxis = value; }
         }
 
         private void InitializeAxis()
@@ -583,8 +583,8 @@ namespace TELTAVIO.Gui
         /// </summary>
         private Dictionary<UInt64, RecordLineState> RecordLineEnabledStates
         {
-            get { return this.at; }
-            set { this.at = value; }
+            get { return this.pRecordLineEnabledStates; }
+            set { this.pRecordLineEnabledStates = value; }
         }
 
         /// <summary>
@@ -592,22 +592,22 @@ namespace TELTAVIO.Gui
         /// </summary>
         public ObservableCollection<ChartMarkItem> MarkItems
         {
-            get { return this.au; }
-            private set { this.au = value; }
+            get { return this.pMarkItems; }
+            private set { this.pMarkItems = value; }
         }
         /// <summary>
         /// Gets the Line List which represents number of LineItem
         /// </summary>
         public ObservableCollection<LineChartData> LineItems
         {
-            get { return this.av; }
-            private set { this.av = value; }
+            get { return this.pLineItems; }
+            private set { this.pLineItems = value; }
         }
 
         private Dictionary<UInt64, DataTable> MeasurementTables
         {
-            get { return this.aw; }
-            set { this.aw = value; }
+            get { return this.pMeasurementTables; }
+            set { this.pMeasurementTables = value; }
         }
 
         /// <summary>
@@ -615,16 +615,16 @@ namespace TELTAVIO.Gui
         /// </summary>
         public DateTime? SmallestStartTime
         {
-            get { return this.ax; }
-            protected set { this.ax = value; }
+            get { return this.pSmallestStartTime; }
+            protected set { this.pSmallestStartTime = value; }
         }
         /// <summary>
         /// Gets the greatest stop time of all records
         /// </summary>
         public DateTime? GreatestStopTime
         {
-            get { return this.ay; }
-            protected set { this.ay = value; }
+            get { return this.pGreatestStopTime; }
+            protected set { this.pGreatestStopTime = value; }
         }
 
         /// <summary>
@@ -632,16 +632,16 @@ namespace TELTAVIO.Gui
         /// </summary>
         protected Double? SmallestPreasure
         {
-            get { return this.az; }
-            set { this.az = value; }
+            get { return this.pSmallestPreasure; }
+            set { this.pSmallestPreasure = value; }
         }
         /// <summary>
         /// Gets the greatest preasure of all records which are using a preasure transducer
         /// </summary>
         protected Double? GreatestPreasure
         {
-            get { return this.ba; }
-            set { this.ba = value; }
+            get { return this.pGreatestPreasure; }
+            set { this.pGreatestPreasure = value; }
         }
         /// <summary>
         /// Gets the smallest flow of all records with a flow transducer
@@ -680,56 +680,56 @@ namespace TELTAVIO.Gui
         /// </summary>
         protected Double? SmallestPulse
         {
-            get { return this.bb; }
-            set { this.bb = value; }
+            get { return this.pSmallestPulse; }
+            set { this.pSmallestPulse = value; }
         }
         /// <summary>
         /// Gets the greatest pulse of all records with a pulse transducer
         /// </summary>
         protected Double? GreatestPulse
         {
-            get { return this.bc; }
-            set { this.bc = value; }
+            get { return this.pGreatestPulse; }
+            set { this.pGreatestPulse = value; }
         }
         /// <summary>
         /// Gets the smallest turbidity of all records with a optical transducer
         /// </summary>
         protected Double? SmallestTurbidity
         {
-            get { return this.bd; }
-            set { this.bd = value; }
+            get { return this.pSmallestTurbidity; }
+            set { this.pSmallestTurbidity = value; }
         }
         /// <summary>
         /// Gets the greatest turbidity of all records with a optical transducer
         /// </summary>
         protected Double? GreatestTurbidity
         {
-            get { return this.be; }
-            set { this.be = value; }
+            get { return this.pGreatestTurbidity; }
+            set { this.pGreatestTurbidity = value; }
         }
         /// <summary>
         /// Gets the smallest conductivity of all records with a conductivity transducer
         /// </summary>
         protected Double? SmallestConductivity
         {
-            get { return this.bf; }
-            set { this.bf = value; }
+            get { return this.pSmallestConductivity; }
+            set { this.pSmallestConductivity = value; }
         }
         /// <summary>
         /// Gets the greatest conductivity of all records with a conductivity transducer
         /// </summary>
         protected Double? GreatestConductivity
         {
-            get { return this.bg; }
-            set { this.bg = value; }
+            get { return this.pGreatestConductivity; }
+            set { this.pGreatestConductivity = value; }
         }
         /// <summary>
         /// Gets the smallest interval of all records
         /// </summary>
         protected UInt32? SmallestInterval
         {
-            get { return this.bh; }
-            set { this.bh = value; }
+            get { return this.pSmallestInterval; }
+            set { this.pSmallestInterval = value; }
         }
 
         #endregion Properties
