@@ -333,7 +333,7 @@ namespace TELTAVIO.Gui
         }
         #endregion
 
-        #region munhumn_region
+        #region YAxisRange
 
 
         /// <summary>
