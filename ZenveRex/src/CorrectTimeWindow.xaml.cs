@@ -22,7 +22,7 @@ namespace ZenveRex
         /// </summary>
         private static TimeSpan LastTimeSpan = new TimeSpan(0);
 
-        private TELTAVIODataAdapter eq;
+        private TELTAVIODataAdapter pDataAdapter;
         private double           pTimeDifference  = 0;
         private ulong?           pSelectedRecord  = null;
         private DataRow          pRecordRow       = null;
@@ -131,8 +131,8 @@ namespace ZenveRex
         //*********************************************************
         public TELTAVIODataAdapter DataAdapter
         {
-            get { return eq; }
-            set { eq = value; }
+            get { return pDataAdapter; }
+            set { pDataAdapter = value; }
         }
         //*********************************************************
         // Property: TimeDifference

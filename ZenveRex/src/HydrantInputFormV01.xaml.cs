@@ -86,8 +86,8 @@ namespace ZenveRex
         /// Settings source and target for the logo, footer and company fields. The caller must set
         /// it before Loaded fires.
         /// </summary>
-        public ProgramOptions ProgramOptions { get { return cs; } set { cs = value; } }
-        private ProgramOptions cs;
+        public ProgramOptions ProgramOptions { get { return pProgramOptions; } set { pProgramOptions = value; } }
+        private ProgramOptions pProgramOptions;
 
         /// <summary>
         /// This and the following string properties are dependency properties, so the TextBox

@@ -16,7 +16,7 @@ namespace ZenveRex
         /// <summary>
         /// Backing field for ProgramOptions, which must be assigned before the Loaded event fires.
         /// </summary>
-        private ProgramOptions eo;
+        private ProgramOptions pProgramOptions;
 
 
         public HydrantInputFormV01PrintContent()
@@ -209,7 +209,7 @@ namespace ZenveRex
 
 
         #region Program Options
-        public ProgramOptions ProgramOptions { get => eo; set => eo = value; }
+        public ProgramOptions ProgramOptions { get => pProgramOptions; set => pProgramOptions = value; }
         #endregion
 
 

@@ -779,11 +779,11 @@ namespace ZenveRex
         }
         #endregion
 
-        private NormTests.W400_2.W400_2Test dh = null;
+        private NormTests.W400_2.W400_2Test pActualW400_2Test = null;
         public NormTests.W400_2.W400_2Test ActualW400_2Test
         {
-            get { return dh; }
-            private set { dh = value; }
+            get { return pActualW400_2Test; }
+            private set { pActualW400_2Test = value; }
         }
         #endregion
     }

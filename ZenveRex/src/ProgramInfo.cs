@@ -180,10 +180,10 @@ namespace ZenveRex {
             }
         }
 
-        private static bool dv = true;
+        private static bool pDatabaseDirInAllUser = true;
         public static bool DatabaseDirInAllUser {
-            get => dv;
-            set => dv = value;
+            get => pDatabaseDirInAllUser;
+            set => pDatabaseDirInAllUser = value;
         }
 
         public static string DatabaseDir {

@@ -35,7 +35,7 @@ namespace ZenveRex.Actions
         /// <summary>
         /// This field backs Results and is only replaced in the constructor.
         /// </summary>
-        private ThreadDictionary<string, object> gr;
+        private ThreadDictionary<string, object> pResults;
 
         private string pErrorOptionStep = string.Empty;
 
@@ -61,8 +61,8 @@ namespace ZenveRex.Actions
         /// </summary>
         public ThreadDictionary<string, object> Results
         {
-            get { return gr; }
-            private set { gr = value; }
+            get { return pResults; }
+            private set { pResults = value; }
         }
 
         /// <summary>

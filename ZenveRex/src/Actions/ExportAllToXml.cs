@@ -16,10 +16,10 @@ namespace ZenveRex.Actions {
         public ExportAllToXml() : base() {
         }
 
-        private TELTAVIO.Data.V3.TELTAVIODataAdapter du;
+        private TELTAVIO.Data.V3.TELTAVIODataAdapter pDataAdapter;
         public TELTAVIO.Data.V3.TELTAVIODataAdapter DataAdapter {
-            get => du;
-            set => du = value;
+            get => pDataAdapter;
+            set => pDataAdapter = value;
         }
 
         /// <summary>

@@ -97,12 +97,12 @@ namespace ZenveRex.Actions
 
 		#region public properties
 
-		TELTAVIO.Data.V3.TELTAVIODataAdapter fn;
+		TELTAVIO.Data.V3.TELTAVIODataAdapter pDataAdapter;
 
 		public TELTAVIO.Data.V3.TELTAVIODataAdapter DataAdapter
 		{
-			get { return this.fn; }
-			set { this.fn = value; }
+			get { return this.pDataAdapter; }
+			set { this.pDataAdapter = value; }
 		}
 
 		bool pCreateSecurityPoitBeforeImport = true;

@@ -26,7 +26,7 @@ namespace ZenveRex.Actions
         /// Backing field for OptionValues; the dictionary is created once in the constructor and
         /// only replaced by the private setter.
         /// </summary>
-        private ThreadDictionary<string, object> ct;
+        private ThreadDictionary<string, object> pOptionValues;
 
         public UploadOptions()
             : base()
@@ -38,8 +38,8 @@ namespace ZenveRex.Actions
 
         public ThreadDictionary<string, object> OptionValues
         {
-            get { return ct; }
-            private set { ct = value; }
+            get { return pOptionValues; }
+            private set { pOptionValues = value; }
         }
 
         /// <summary>

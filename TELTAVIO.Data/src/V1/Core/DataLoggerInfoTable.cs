@@ -15,11 +15,11 @@ namespace TELTAVIO.Data.V1.Core
 		const string FormatTagEnd = "DLOG";
 		const long DefaultSize = 1024;
 
-		private bool cn;
+		private bool pIsInitialize;
 		protected bool IsInitialize
 		{
-			get { return cn; }
-			private set { cn = value; }
+			get { return pIsInitialize; }
+			private set { pIsInitialize = value; }
 		}
 		protected virtual void IsInitializeValidation()
 		{

@@ -24,7 +24,7 @@ namespace TELTAVIO.Data.V1.Core
     {
         #region Fields (9)
 
-        private bool bb;
+        private bool pIsInitialize;
         private const string FormatTagBegin = "TELTAVIO-MRT";
         private const string FormatTagEnd = "MEVT";
         /// <summary>
@@ -586,11 +586,11 @@ namespace TELTAVIO.Data.V1.Core
         {
             get
             {
-                return bb;
+                return pIsInitialize;
             }
             private set
             {
-                bb = value;
+                pIsInitialize = value;
             }
         }
 

@@ -14,7 +14,7 @@ namespace TELTAVIO.Data.V2.Core
     private const string FormatTagBegin = "TELTAVIO-HDL";
     private const string FormatTagEnd = "MEVT";
     private const long DefaultEnlargeSize = 10 * 1024;
-    private bool co;
+    private bool pIsInitialize;
     private string pSource = string.Empty;
     private TableVersion pVersion = null;
     private long SelectNative_LastStart = -1;
@@ -68,8 +68,8 @@ namespace TELTAVIO.Data.V2.Core
     #endregion
     protected bool IsInitialize
     {
-      get { return this.co; }
-      private set { this.co = value; }
+      get { return this.pIsInitialize; }
+      private set { this.pIsInitialize = value; }
     }
     protected virtual void IsInitializeValidation()
     {

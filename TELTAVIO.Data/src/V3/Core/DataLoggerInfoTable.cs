@@ -25,7 +25,7 @@ namespace TELTAVIO.Data.V3.Core
     /// Backing field of IsInitialize. Every read and write goes through IsInitializeValidation, so
     /// nothing works until Initialize has run.
     /// </summary>
-    private bool cr;
+    private bool pIsInitialize;
     private bool disposed = false;
     private string pSource = string.Empty;
     private TableVersion pVersion = null;
@@ -670,8 +670,8 @@ namespace TELTAVIO.Data.V3.Core
     /// </summary>
     protected bool IsInitialize
     {
-      get { return this.cr; }
-      private set { this.cr = value; }
+      get { return this.pIsInitialize; }
+      private set { this.pIsInitialize = value; }
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ namespace TELTAVIO.Data.V3.Core
         private const String FormatTagEnd = "RECT";
         private const long DefaultEnlargeSize = 10240;  // Vergrößerung um Wert
 
-        private bool bs;
+        private bool pIsInitialize;
         private bool disposed = false;
         private String pSource = String.Empty;
         private TableVersion pVersion = null;
@@ -963,8 +963,8 @@ namespace TELTAVIO.Data.V3.Core
         /// </summary>
         protected bool IsInitialize
         {
-            get { return bs; }
-            private set { bs = value; }
+            get { return pIsInitialize; }
+            private set { pIsInitialize = value; }
         }
 
         /// <summary>
