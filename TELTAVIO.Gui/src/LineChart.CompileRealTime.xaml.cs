@@ -158,17 +158,7 @@ namespace TELTAVIO.Gui
 					if (hydatv2Measurement.Flow != null)
 					{
 						double flow = Convert.ToDouble(hydatv2Measurement.Flow);
-						// The raw flow is treated as cubic meters per hour. Units other than the
-						// two listed keep it unchanged.
-						switch (FlowValueConverter.Unit)
-						{
-							case FlowUnit.LiterPerSecond:
-								flow = FlowValueConverter.ConvertCubicMeterPerHourToLiterPerSecond(flow);
-								break;
-							case FlowUnit.LiterPerMinute:
-								flow = FlowValueConverter.ConvertCubicMeterPerHourToLiterPerMinute(flow);
-								break;
-						}
+						flow = ConvertFlowForChart(flow);
 						FlowPoints.AddLast(new Point(diff.TotalMilliseconds, flow));
 
 						// Minimal value
@@ -307,15 +297,7 @@ namespace TELTAVIO.Gui
 					if (hydatMeasurement.Flow != null)
 					{
 						double flow = Convert.ToDouble(hydatMeasurement.Flow);
-						switch (FlowValueConverter.Unit)
-						{
-							case FlowUnit.LiterPerSecond:
-								flow = FlowValueConverter.ConvertCubicMeterPerHourToLiterPerSecond(flow);
-								break;
-							case FlowUnit.LiterPerMinute:
-								flow = FlowValueConverter.ConvertCubicMeterPerHourToLiterPerMinute(flow);
-								break;
-						}
+						flow = ConvertFlowForChart(flow);
 						FlowPoints.AddLast(new Point(diff.TotalMilliseconds, flow));
 
 						// Minimal value

@@ -525,17 +525,7 @@ namespace TELTAVIO.Gui
                         CompileRealTimeData();
                         return;
                     }
-                    // Flow arrives in cubic metres per hour and is converted only for litres per
-                    // second or per minute; any other unit keeps the raw value.
-                    switch (FlowValueConverter.Unit)
-                    {
-                        case FlowUnit.LiterPerSecond:
-                            _value = FlowValueConverter.ConvertCubicMeterPerHourToLiterPerSecond(_value);
-                            break;
-                        case FlowUnit.LiterPerMinute:
-                            _value = FlowValueConverter.ConvertCubicMeterPerHourToLiterPerMinute(_value);
-                            break;
-                    }
+                    _value = ConvertFlowForChart(_value);
                     _data.Points.AddLast(new Point(_ts.TotalMilliseconds, (double)_value));
 
                     if (SmallestFlow.HasValue == false || _value < (double)SmallestFlow.Value)
@@ -643,15 +633,7 @@ namespace TELTAVIO.Gui
                         CompileRealTimeData();
                         return;
                     }
-                    switch (FlowValueConverter.Unit)
-                    {
-                        case FlowUnit.LiterPerSecond:
-                            _value = FlowValueConverter.ConvertCubicMeterPerHourToLiterPerSecond(_value);
-                            break;
-                        case FlowUnit.LiterPerMinute:
-                            _value = FlowValueConverter.ConvertCubicMeterPerHourToLiterPerMinute(_value);
-                            break;
-                    }
+                    _value = ConvertFlowForChart(_value);
                     _data.Points.AddLast(new Point(_ts.TotalMilliseconds, _value));
 
                     if (SmallestFlow.HasValue == false || _value < (double)SmallestFlow.Value)
@@ -678,6 +660,10 @@ namespace TELTAVIO.Gui
                 SmallestConductivity, GreatestConductivity };
         }
 
+        /// <summary>
+        /// Flow arrives in cubic metres per hour and is converted only for litres per second or per
+        /// minute; any other unit keeps the raw value.
+        /// </summary>
         private double ConvertFlowForChart(double value)
         {
             switch (FlowValueConverter.Unit)
