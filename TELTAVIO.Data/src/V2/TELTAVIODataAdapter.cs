@@ -429,6 +429,8 @@ namespace TELTAVIO.Data.V2
                 throw new InvalidOperationException("Quellorder wurde nicht definiert.");
             if (!Directory.Exists(Source))
                 throw new InvalidOperationException(string.Format("Der Quellorder \"{0}\" konnte nicht gefunden werden.", Source));
+            // This guards against starting a second conversion while the first thread still owns
+            // the tables; it comes before the tables are replaced.
             if (IsStateConverting || thread_ConvertV1ToV2 != null)
                 throw new InvalidOperationException("Die Konvertierung wird bereits ausgeführt.");
             
@@ -459,10 +461,6 @@ namespace TELTAVIO.Data.V2
 
                 if (this.PreDatLogMesurementTable.Version.Compare(typeVersion) == 0)
                 {
-                    // This guards against starting a second conversion while the first thread
-                    // still owns the tables.
-                    if (IsStateConverting)
-                        throw new InvalidOperationException("Die Konvertierung wird bereits ausgeführt.");
                     thread_ConvertV1ToV2 = new Thread(ConvertV1ToV2_Run);
                     thread_ConvertV1ToV2.Start(this);
                 }
