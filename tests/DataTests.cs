@@ -225,6 +225,22 @@ namespace LOGControl.Tests
             Assert.Equal(DBNull.Value, report[TELTAVIODataAdapter.ColumnName_HydrantReport_DateDecommissioning]);
             Assert.True(db.DeleteHydrantReport(rec));
             Assert.False(db.ExistsHydrantReport(rec));
+
+            ulong online = db.InsertRunningOnlineRecord(rec);
+            Assert.True(db.UpdateOnlineRecord(online, 5) && db.UpdateOnlineRecordStatusToComplete(online));
+        }
+
+        [Fact]
+        public void V2HyDatLogRowIsFoundByItsKey()
+        {
+            using (TELTAVIO.Data.V2.Core.HyDatLogMesurementTable table = new TELTAVIO.Data.V2.Core.HyDatLogMesurementTable())
+            {
+                table.Source = Path.Combine(dir, "v2.db");
+                table.Initialize();
+                for (uint i = 0; i < 2; i++)
+                    table.Insert(new TELTAVIO.Data.V2.Core.HyDatLogMesurementRow { RecordID = 7, Number = i });
+                Assert.Equal(1u, table.SelectOne(table.SelectIDs()[1]).Number);
+            }
         }
 
         [Fact]

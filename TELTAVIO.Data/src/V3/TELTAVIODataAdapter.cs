@@ -461,6 +461,10 @@ namespace TELTAVIO.Data.V3
                     HydrantReportTable.Source = Path.Combine(Source, "HydrantW392.db");
                     HydrantReportTable.Initialize();
 
+                    OnlineRecordTable = new OnlineRecordTable();
+                    OnlineRecordTable.Source = Path.Combine(Source, "OnlineRecords.db");
+                    OnlineRecordTable.Initialize();
+
                     // A pending V1 import starts the full reorganization, which also rebuilds both
                     // indexes. The separate index thread is started only when no import is
                     // pending. Both share one thread field, so starting both would throw.

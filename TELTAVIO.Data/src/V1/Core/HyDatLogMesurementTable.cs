@@ -140,8 +140,8 @@ namespace TELTAVIO.Data.V1.Core
 					
 					row = new HyDatLogMesurementRow();
 					row.Read(r);
-					// Matches on RecordID and returns the first live row found, in file order.
-					if (row.IsDeleted == false && row.RecordID == id) return row;
+					// Matches on the key ID and returns the first live row found, in file order.
+					if (row.IsDeleted == false && row.ID == id) return row;
 				}
 			}
 

@@ -344,9 +344,8 @@ namespace TELTAVIO.Data.V2.Core
           row.Read(br);
           if (! row.IsDeleted)
           {
-            // Matches on RecordID rather than ID, and returns the first live row found in file
-            // order, or null.
-            if (row.RecordID == id)
+            // Matches on the key ID, and returns the first live row found in file order, or null.
+            if (row.ID == id)
               return row;
           }
         }
