@@ -262,6 +262,10 @@ namespace LOGControl.Tests
             Assert.True(download.IsSuccess, download.ErrorOptionStep);
             Assert.Equal(new object[] { "Netz West 2", "Wasserverband", "Am Turm 3", "Talheim", "98765", "0555-1", 8.0, 4.0, 5m },
                 Array.ConvertAll(new string[] { "DeviceName", "Company", "Street", "Location", "Executer", "Phone", "Brightness", "Contrast", "LightingTime" }, k => download.Results[k]));
+
+            // the keys are read whole while the results change (as another thread may change them)
+            foreach (string key in download.Results.Keys)
+                download.Results[key + "_alt"] = download.Results[key];
         }
 
         [Fact]
@@ -346,6 +350,7 @@ namespace LOGControl.Tests
             {
                 Wait(() => probe.Alive >= 2, 10);
                 Assert.Equal(0, probe.Dead);
+                Assert.Throws<InvalidOperationException>(() => ping.Start());
                 line.StopStandIn();
                 int alive = probe.Alive;
                 Wait(() => probe.Dead >= 1, 20);

@@ -71,9 +71,8 @@ namespace TELTAVIO.Devices {
       public System.Collections.Generic.ICollection<TKey> Keys {
          get {
             lock(syncRoot) { // Enter synchronization block
-               // The lock only covers getting the live key collection; enumerating it later
-               // happens outside the lock.
-               return d.Keys;
+               // A copy taken under the lock, so enumerating it later needs no lock.
+               return new List<TKey>(d.Keys).AsReadOnly();
             } // Exit synchronization block
          }
       }
@@ -108,8 +107,8 @@ namespace TELTAVIO.Devices {
 
          get {
             lock(syncRoot) {	// Enter synchronization block
-               // As with Keys, the returned collection is live and is read outside the lock.
-               return d.Values;
+               // As with Keys, a copy taken under the lock is returned.
+               return new List<TValue>(d.Values).AsReadOnly();
             } // Exit synchronization block
          }
       }

@@ -91,6 +91,8 @@ namespace ZenveRex.Actions
             try
             {
                 currentSession = (ConnectionPing)args;
+                // Marks the ping as running, so a second Start on it is refused.
+                currentSession.IsRunning = true;
 
                 // spare a cast in the loop and shorten the code
                 if(currentSession.DataLogger is PreDatLog) 
@@ -146,6 +148,10 @@ namespace ZenveRex.Actions
             }
             finally
             {
+                if (currentSession != null)
+                {
+                    currentSession.IsRunning = false;
+                }
             }
 
             Debug.WriteLine("[ConnectionPing.Run] Ende");
