@@ -30,11 +30,19 @@ namespace TELTAVIO.Gui
                 {
                     string format = Utils.LanguageManager["Format_Date"], temp;
 
-                    // A month of 13 or a day of 32 matches the pattern, but the DateTime
-                    // constructor then throws ArgumentOutOfRangeException.
-                    DateTime dt = new DateTime(System.Convert.ToInt32(match.Groups["y"].Value),
-                                               System.Convert.ToInt32(match.Groups["m_pt"].Value),
-                                               System.Convert.ToInt32(match.Groups["d"].Value));
+                    // A month of 13 or a day of 32 matches the pattern, but is no date: the value
+                    // is then returned unchanged.
+                    DateTime dt;
+                    try
+                    {
+                        dt = new DateTime(System.Convert.ToInt32(match.Groups["y"].Value),
+                                          System.Convert.ToInt32(match.Groups["m_pt"].Value),
+                                          System.Convert.ToInt32(match.Groups["d"].Value));
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                        return value;
+                    }
 
                     temp = dt.ToString(format);
 

@@ -98,7 +98,7 @@ namespace ZenveRex
                                     CreateRecordChartPage(data, tabHeader);
                                 }
                                 // summerize 20130515
-                                if (DataLoggerDevice is HyDatLog)
+                                if (data != null && DataLoggerDevice is HyDatLog)
                                 {
                                     // Records without a flow value hold DBNull in the column. They
                                     // are skipped so that the cast below is only made on real

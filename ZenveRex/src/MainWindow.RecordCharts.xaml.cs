@@ -897,10 +897,10 @@ namespace ZenveRex
                                         SK.UserMessage.UserMessages.ShowInfo(MainLanguageManager["Info_Downlod_Finish"]);
                                     }
                                 }
-                                if(this.DataLoggerDevice is HyDatLog)
+                                if(row != null && this.DataLoggerDevice is HyDatLog)
                                 {
-                                    // For a HyDatLog device, the row is read even when it is null,
-                                    // which would throw. DBNull totals are skipped.
+                                    // For a HyDatLog device, the total of each found row is
+                                    // summed. DBNull totals are skipped.
                                     if (!(row["TotalFlow"] is System.DBNull))
                                     {
                                         flowSum += (float)row["TotalFlow"];

@@ -97,7 +97,7 @@ namespace TELTAVIO.Gui.Chart
             // marks; a mutable brush changed through one mark changes in the other.
             ChartTextMarkItem cloned = new ChartTextMarkItem();
 
-            // Every property is copied by hand, including AxisReference and Position from
+            // Every property is copied by hand, including AxisReference, Position and Time from
             // ChartMarkItem; a property added here or to the base must also be assigned here or
             // clones lose it.
             cloned.AxisReference = this.AxisReference;
@@ -109,6 +109,7 @@ namespace TELTAVIO.Gui.Chart
             cloned.Orientation = this.Orientation;
             cloned.Position = this.Position;
             cloned.Text = this.Text;
+            cloned.Time = this.Time;
 
             return cloned;
         }
